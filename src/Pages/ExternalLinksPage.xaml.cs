@@ -1,0 +1,57 @@
+using System;
+using System.Text.RegularExpressions;
+using FreshMvvm;
+using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+namespace PublicHousingApp.Pages;
+
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class ExternalLinksPage
+{
+    public ExternalLinksPage()
+    {
+        // The page draws its own header row with the back button, so the navigation bar is hidden.
+        NavigationPage.SetHasNavigationBar(this, false);
+        InitializeComponent();
+
+        WebView.Navigating += (s, e) =>
+        {
+            // Any URL that fails the government check, including relative, non-HTTP(S) or
+            // unparsable ones, is handed to the device and the in-app navigation is cancelled.
+            if (!IsGovernmentAddress(e.Url))
+            {
+                try
+                {
+                    var task = Launcher.OpenAsync(new Uri(e.Url));
+                    task.Wait();
+                }
+                catch (Exception _)
+                { 
+                    // Do Nothing
+                }
+
+                e.Cancel = true;
+            }
+        };
+    }
+
+    private void Button_OnClicked(object sender, EventArgs e)
+    {
+        WebView.GoBack();
+    }
+
+    private static bool IsGovernmentAddress(string url)
+    {
+        if (!Uri.TryCreate(url, UriKind.Absolute, out var uri))
+            return false;
+        if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
+            return false;
+        var host = uri.Host;
+        // Matches "gov.au" itself or any subdomain; "evilgov.au" fails because the suffix must
+        // start with a dot.
+        return host.Equals("gov.au", StringComparison.OrdinalIgnoreCase)
+            || host.EndsWith(".gov.au", StringComparison.OrdinalIgnoreCase);
+    }
+}

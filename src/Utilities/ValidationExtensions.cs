@@ -1,0 +1,149 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Linq;
+using PublicHousingApp.Validation;
+using ValidationGroup = System.Collections.Generic.IReadOnlyDictionary<object,
+    System.Collections.Generic.IEnumerable<PublicHousingApp.Validation.ValidityResult>>;
+
+namespace PublicHousingApp.Utilities
+{
+    /// <summary>
+    /// Class ValidationExtensions. This class cannot be inherited.
+    /// </summary>
+    public static class ValidationExtensions
+    {
+        /// <summary>
+        /// Converts from validatable.
+        /// </summary>
+        /// <param name="from">From.</param>
+        /// <param name="to">To.</param>
+        /// <returns>System.Object.</returns>
+        public static object ConvertFromValidatable( object from, object to) 
+        { 
+            // Copies every public property of the source that has a same-named property on the
+            // target. Both arguments must be non-null here, unlike ConvertToValidatable, which
+            // accepts a null source.
+            foreach (var propertyInfo in from.GetType().GetProperties())
+            { 
+                var property = to.GetType().GetProperty(propertyInfo.Name);
+                if(property != null) 
+                { 
+                    // This branch is taken only when the source property is declared as IValidity
+                    // itself or a base of it. That value is unwrapped through its "Value"
+                    // property, and a null wrapper throws.
+                    if( propertyInfo.PropertyType.IsAssignableFrom(typeof(IValidity)))
+                        property.SetValue(to, propertyInfo.PropertyType.GetProperty("Value").GetValue((IValidity)propertyInfo.GetValue(from)));
+                    // same type or not but not ValidatableProperty
+                    else if (property.PropertyType == propertyInfo.PropertyType)
+                    {
+                        // Matching types are copied by reference, so reference-type values end up
+                        // shared between the two objects.
+                        property.SetValue(to, propertyInfo.GetValue(from));
+                    }
+                    else
+                    {
+                        // For any other type pair the target type needs a parameterless
+                        // constructor. The value is converted recursively, and a null source value
+                        // throws in the recursive call.
+                        property.SetValue(to, ConvertFromValidatable(propertyInfo.GetValue(from), Activator.CreateInstance(property.PropertyType)));
+                    }
+                } 
+            }
+            return to;
+        }
+
+        /// <summary>
+        /// Converts from validatable.
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="from">From.</param>
+        /// <returns>T.</returns>
+        public static T ConvertFromValidatable<T>(object from) where T : new()
+        {
+            // T must have a public parameterless constructor; the result is the new instance
+            // filled in.
+            return (T) ConvertFromValidatable(from, new T());
+        }
+
+        /// <summary>
+        /// Converts to validatable.
+        /// </summary>
+        /// <param name="from">From.</param>
+        /// <param name="to">To.</param>
+        /// <returns>System.Object.</returns>
+        public static object ConvertToValidatable(object from, object to)
+        {
+            // for each property (not null) in from object
+            foreach (var propertyInfo in from?.GetType().GetProperties() ?? new PropertyInfo[0])
+            {
+                // Lookup is by name only, so a same-named property of an unrelated type still goes
+                // down one of the branches below.
+                var property = to.GetType().GetProperty(propertyInfo.Name);
+                // if the corresponding property also exists in to object 
+                // (regardless of type)
+                // and the property on to object is settable
+                if (property != null && property.CanWrite)
+                {
+                    
+                    // We Want to assign a validatable property from perhaps a primitive
+                    if (property.PropertyType.IsAssignableFrom(typeof(IValidity)))
+                    {
+                        // The new wrapper is built from the source property's type, not the
+                        // target's, and must expose a settable "Value".
+                        var newThing = Activator.CreateInstance(propertyInfo.PropertyType);
+                        newThing.GetType().GetProperty("Value").SetValue(newThing, propertyInfo.GetValue(from));
+                        property.SetValue(to, newThing);
+                    }
+                    // We want to asign two of the same types.
+                    else if (property.PropertyType == propertyInfo.PropertyType)
+                    {
+                        // Matching types are copied by reference, so lists and other objects end
+                        // up shared rather than cloned.
+                        property.SetValue(to, propertyInfo.GetValue(from));
+                    }
+                    // Array to Array
+                    else if (typeof(IList).IsAssignableFrom(propertyInfo.PropertyType) && typeof(IList).IsAssignableFrom(property.PropertyType))
+                    {
+                        
+                        // Items are appended to any list the target already holds, so converting
+                        // twice into the same target duplicates its entries.
+                        var fromList = ((IList)propertyInfo.GetValue(from));
+                        // make sure the resulting list exists.
+                        var toList = (IList)property.GetValue(to) ?? (IList)Activator.CreateInstance(property.PropertyType);
+                        // for each element in the fromList
+                        if (fromList != null) foreach (var fromListItem in fromList)
+                        {
+                            // This aint pretty.
+                            toList.Add( ConvertToValidatable( fromListItem, Activator.CreateInstance( property.PropertyType.GetElementType ()) ) );
+                        };
+                    }
+                    // other cases, attempt to convert it.
+                    else
+                    {
+                        // A null source value gives a default-constructed target object, because a
+                        // null source converts to the untouched new instance.
+                        property.SetValue(to, ConvertToValidatable(propertyInfo.GetValue(from), Activator.CreateInstance(property.PropertyType)));
+                    }
+                }
+            }
+            // Target properties with no same-named writable source property keep whatever values
+            // they already had.
+            return to;
+        }
+
+        /// <summary>
+        /// Converts to validatable.
+        /// </summary>
+        /// <typeparam name="T"></typeparam>
+        /// <param name="from">From.</param>
+        /// <returns>T.</returns>
+        public static T ConvertToValidatable<T>(object from) where T : new()
+        {
+            // A null source returns a new, default T.
+            return (T) ConvertToValidatable(from, new T());
+        }
+
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+
+
+namespace PublicHousingApp.Validation.Rules
+{
+	public class SameOrAfterDateRule : BaseRule , IValidationRule<DateTime?>
+	{
+		public ValidatableObject<DateTime?> MinimumDate { get; set; }
+
+		public string ValidationMessage { get; set; }
+
+		public SameOrAfterDateRule(ValidatableObject<DateTime?> minimumDate)
+		{
+			MinimumDate = minimumDate;
+		}
+
+		public bool Check(DateTime? value)
+		{
+			DateTime? date = value;
+			DateTime? min = MinimumDate.Value;
+			// Fails when either date is missing or value is earlier; the minimum is read from the
+			// other field at check time.
+			if (date < min || min == null || date == null)
+				return false;
+			return date >= min;
+		}
+
+		public bool IsCheckingForRequired { get; }
+	}
+}
