@@ -1,6 +1,9 @@
 using Microsoft.Extensions.Logging;
 using Controls.UserDialogs.Maui;
 using PublicHousingApp.Services;
+using PublicHousingApp.DataServices;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls.Hosting;
 using PublicHousingApp.Pages;
 using PublicHousingApp.PageModels;
 using PublicHousingApp.Controls;
@@ -80,7 +83,7 @@ namespace PublicHousingApp
       builder.Services.AddTransient<IAnalyticsService, AnalyticsService>();
       builder.Services.AddTransient<IFileService, FileService>();
       builder.Services.AddTransient<IWebService, WebService>();
-      builder.Services.AddTransient<TinyMessenger.ITinyMessengerHub, TinyMessenger.TinyMessengerHub>();
+      builder.Services.AddSingleton<TinyMessenger.ITinyMessengerHub, TinyMessenger.TinyMessengerHub>();
 
 
 

@@ -81,7 +81,7 @@ namespace PublicHousingApp.ApplicationForms
                             Placeholder = "Gender",
                             IsRequired = true,
                             Items = model.GenderTypes,
-                            DisplayMember = nameof(AddHouseholdMemberAddMemberModel.Gender.Name),
+                            DisplayMember = nameof(PickerItem.Name),
                             Validatable = model.Tenant.Gender
                         },
                         new PickerEntry
@@ -89,7 +89,7 @@ namespace PublicHousingApp.ApplicationForms
                             Placeholder = "Does this person identify as:",
                             IsRequired = true,
                             Items = model.IndigenousOrigins,
-                            DisplayMember = nameof(AddHouseholdMemberAddMemberModel.IndigenousOrigin.Name),
+                            DisplayMember = nameof(PickerItem.Name),
                             Validatable = model.Tenant.IndigenousOrigin
                         },
                         new DateEntry
@@ -116,7 +116,7 @@ namespace PublicHousingApp.ApplicationForms
                         IsRequired = true,
                         Items = model.RelationToTenantOptions,
                         DisplayMember =
-                            nameof(AddHouseholdMemberAddMemberModel.RelationToTenant.Name),
+                            nameof(PickerItem.Name),
                         Validatable = model.Tenant.BasicRelationship,
                     },
                     new PickerEntry
@@ -127,7 +127,7 @@ namespace PublicHousingApp.ApplicationForms
                             "Include any other people you may be adding as part of this request.",
                         Items = model.PartnerOrChildOptions,
                         DisplayMember =
-                            nameof(AddHouseholdMemberAddMemberModel.AdditionalRelationship.Name),
+                            nameof(PickerItem.Name),
                         Validatable = model.Tenant.AdditionalRelationship
                     },
                     new TextEntry
@@ -145,7 +145,7 @@ namespace PublicHousingApp.ApplicationForms
                         Placeholder = "Days per week this person will stay in your home?",
                         IsRequired = true,
                         DisplayMember =
-                            nameof(AddHouseholdMemberAddMemberModel.NumberOfDayOption.Name),
+                            nameof(PickerItem.Name),
                         Items = model.DaysPerWeek,
                         Validatable = model.Tenant.NumberOfDays
                     }
@@ -168,7 +168,7 @@ namespace PublicHousingApp.ApplicationForms
                         InfoText =
                             "This includes residential (e.g. house, unit, townhouse), commercial and industrial property, vacant land (rural and residential) and manufactured/transportable homes.",
                         Items = model.YesNoTypes,
-                        DisplayMember = nameof(BasicType.Name),
+                        DisplayMember = nameof(PickerItem.Name),
                         Validatable = model.Tenant.OwnsProperty
                     },
                     new TextEntry
@@ -209,7 +209,7 @@ namespace PublicHousingApp.ApplicationForms
                             "If the person receives multiple income types (e.g. they receive wages and Parenting Payment, a pension, superannuation, child support or Family Tax Benefit), select their main income type here but provide evidence of all income they receive.",
                         IsRequired = true,
                         Items = model.TypesOfIncome,
-                        DisplayMember = nameof(IncomeType.Name),
+                        DisplayMember = nameof(PickerItem.Name),
                         Validatable = model.Tenant.IncomeTypePicker,
                         Margin = new Thickness(0, 5)
                     },
@@ -236,7 +236,7 @@ namespace PublicHousingApp.ApplicationForms
                         Placeholder = "Does the person receive a Centrelink payment?",
                         IsRequired = true,
                         Items = model.YesNoTypes,
-                        DisplayMember = nameof(BasicType.Name),
+                        DisplayMember = nameof(PickerItem.Name),
                         Validatable = model.Tenant.ReceivesCentrelink,
                         Margin = new Thickness(0, 5)
                     },

@@ -20,7 +20,7 @@ public class RemoveMemberSubApplicationForm : ApplicationFormBase
     /// </summary>
     public static ApplicationForm Create(IAnalyticsService analytics,
                                                         IFileService fileService,
-                                                        Controls.UserDialogs.Maui.IUserDialogs dialogs,
+                                                        global::Controls.UserDialogs.Maui.IUserDialogs dialogs,
                                                         IWebService webService,
                                                         List<Suburb> suburbs,
                                                         IPageModelCoreMethods coreMethods,

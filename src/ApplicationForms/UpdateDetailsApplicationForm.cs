@@ -200,7 +200,7 @@ namespace PublicHousingApp.ApplicationForms
                         IsRequired = true,
                         Validatable = model.ApplicantType,
                         Items = model.TenantTypes,
-                        DisplayMember = nameof(SimpleLookup.Name)
+                        DisplayMember = nameof(PickerItem.Name)
                     },
                     new TextEntry
                     {
@@ -234,7 +234,7 @@ namespace PublicHousingApp.ApplicationForms
                         Validatable = model.HowToContact,
                         IsRequired = true,
                         Items = model.HowCanConnect,
-                        DisplayMember = nameof(SimpleLookup.Name)
+                        DisplayMember = nameof(PickerItem.Name)
                     },
                     new TitleEntry
                     {
@@ -326,7 +326,7 @@ namespace PublicHousingApp.ApplicationForms
                         Placeholder = "Address type",
                         Indent = 1,
                         Items = model.AddressTypes,
-                        DisplayMember = nameof(SimpleLookup.Name),
+                        DisplayMember = nameof(PickerItem.Name),
                         Validatable = model.PostalAddress.AddressType,
                         IsVisibleDelegate = m => !model.IsPostalAddressSameAsPropertyAddress.Value,
                         IsRequiredDelegate = m => model.ApplicantType.Value?.Id == 5
@@ -427,7 +427,7 @@ namespace PublicHousingApp.ApplicationForms
                         Placeholder = "Address type",
                         Indent = 1,
                         Items = model.AddressTypes,
-                        DisplayMember = nameof(SimpleLookup.Name),
+                        DisplayMember = nameof(PickerItem.Name),
                         Validatable = model.UpdatePostalAddressType,
                         IsVisibleDelegate = m => model.IsUpdatePostalAddress.Value,
                         IsRequired = true

@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Views.Forms;
 
 namespace PublicHousingApp.Controls;
 

@@ -97,11 +97,11 @@ namespace PublicHousingApp.Controls
                 // position at that moment.
                 background.Command = new Command(() => { ApplicationForm.SelectedPageIndex = ApplicationForm.Pages.IndexOf(page); });
                 Children.Add(background);
-                SetColumn(background,i);
-                SetRow(background,1);
+                Grid.SetColumn(background,i);
+                Grid.SetRow(background,1);
                 // Spans the cell area and the underline band, so the underline is drawn over the
                 // bottom of the cell.
-                SetRowSpan(background,2);
+                Grid.SetRowSpan(background,2);
                 // The number is shown only when the page is not complete and no error is being
                 // flagged. An error is flagged only after the form has been submitted.
                 var label = new Label
@@ -117,9 +117,9 @@ namespace PublicHousingApp.Controls
                     InputTransparent = true
                 };
                 Children.Add(label);
-                SetColumn(label,i);
-                SetRow(label,1);
-                SetRowSpan(label,2);
+                Grid.SetColumn(label,i);
+                Grid.SetRow(label,1);
+                Grid.SetRowSpan(label,2);
                 var tick = new faLabel
                 {
                     Text = "\uF058",
@@ -134,9 +134,9 @@ namespace PublicHousingApp.Controls
                     IsVisible = page.IsComplete ? true : false
                 };
                 Children.Add(tick);
-                SetColumn(tick, i);
-                SetRow(tick, 1);
-                SetRowSpan(tick, 2);
+                Grid.SetColumn(tick, i);
+                Grid.SetRow(tick, 1);
+                Grid.SetRowSpan(tick, 2);
                 var cross = new faLabel
                 {
                     Text = "\uF06A",
@@ -151,9 +151,9 @@ namespace PublicHousingApp.Controls
                     IsVisible = page.HasError && ApplicationForm.HasBeenSubmitted ? true : false
                 };
                 Children.Add(cross);
-                SetColumn(cross, i);
-                SetRow(cross, 1);
-                SetRowSpan(cross, 2);
+                Grid.SetColumn(cross, i);
+                Grid.SetRow(cross, 1);
+                Grid.SetRowSpan(cross, 2);
                 page.PropertyChanged +=async  (sender, args) =>
                 {
                     ApplicationPage p = sender as ApplicationPage;
@@ -179,8 +179,8 @@ namespace PublicHousingApp.Controls
                 Children.Add(currentIndicator);
                 // Selected index n maps to column 2n; for example, index 2 goes to column 4. A
                 // negative index shows no underline.
-                SetColumn(currentIndicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
-                SetRow(currentIndicator,2);
+                Grid.SetColumn(currentIndicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
+                Grid.SetRow(currentIndicator,2);
             }
             ApplicationForm.PropertyChanged += (sender, args) =>
             {
@@ -198,8 +198,8 @@ namespace PublicHousingApp.Controls
                             VerticalOptions = LayoutOptions.End
                         };
                         Children.Add(nextindicator);
-                        SetColumn(nextindicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
-                        SetRow(nextindicator, 2);
+                        Grid.SetColumn(nextindicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
+                        Grid.SetRow(nextindicator, 2);
                     }
                 }
             };

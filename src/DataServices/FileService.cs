@@ -1,6 +1,6 @@
 using PublicHousingApp.Classes;
-using PublicHousingApp.Controls.Classes;
 using PublicHousingApp.Models;
+using PublicHousingApp.Services;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

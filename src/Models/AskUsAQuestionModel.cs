@@ -2,7 +2,6 @@ using Controls.UserDialogs.Maui;
 using Newtonsoft.Json;
 using PublicHousingApp.Classes;
 using PublicHousingApp.Extensions;
-using PublicHousingApp.Popup;
 using PublicHousingApp.Validation;
 using PublicHousingApp.Validation.Rules;
 using System;

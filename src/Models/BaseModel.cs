@@ -1,8 +1,8 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using FreshMvvm;
 using Microsoft.Maui.Controls;
 using Newtonsoft.Json;
 using PublicHousingApp.Classes;
@@ -169,6 +169,22 @@ namespace PublicHousingApp.Models
         protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected void RaisePropertyChanged<T>(Expression<Func<T>> property)
+        {
+            RaisePropertyChanged((property.Body as MemberExpression)?.Member.Name);
+        }
+
+        protected void SetProperty<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
+        {
+            if (Equals(field, value))
+            {
+                return;
+            }
+
+            field = value;
+            RaisePropertyChanged(propertyName);
         }
 
         public async Task DeleteAttachment(ValidatableFile attachment)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Utils;
 using PublicHousingApp.Validation;
 using PublicHousingApp.Validation.Rules;
 using System.Collections.ObjectModel;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using FreshMvvm.Maui;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Pages.Main;
 using PublicHousingApp.Services;
 using PublicHousingApp.Utilities;
 using System.Reflection;

@@ -1,7 +1,6 @@
 using FreshMvvm.Maui;
 using PublicHousingApp.ApplicationForms;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Controls.Classes;
 using PublicHousingApp.Services;
 using PublicHousingApp.Utilities;
 using PublicHousingApp.Shared.Classes.ApplicationForms;

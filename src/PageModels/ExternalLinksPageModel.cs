@@ -1,6 +1,5 @@
 using FreshMvvm.Maui;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Controls.Classes;
 using PublicHousingApp.Services;
 using PublicHousingApp.Utilities;
 using PublicHousingApp.Shared.Classes.ApplicationForms;

@@ -1,12 +1,9 @@
 using FreshMvvm.Maui;
 using PublicHousingApp.ApplicationForms;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Controls.Classes;
 using PublicHousingApp.Extensions;
-using PublicHousingApp.Pages.Menu;
 using PublicHousingApp.Services;
 using PublicHousingApp.Utilities;
-using PublicHousingApp.ViewModels;
 using PublicHousingApp.Shared.Classes.ApplicationForms;
 using Controls.UserDialogs.Maui;
 using System.Threading.Tasks;

@@ -20,7 +20,7 @@ namespace PublicHousingApp.PageModels;
 /// Page model for the home screen: holds the saved tenancy logins as RentalPayment items, tracks
 /// which one is selected, and switches between the details view and the barcode views.
 /// </summary>
-public class HomePageModel : BasePageModel
+public partial class HomePageModel : BasePageModel
 {
     readonly IAnalyticsService analytics;
     private readonly IWebService _webService;

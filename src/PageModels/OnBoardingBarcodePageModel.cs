@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using Controls.UserDialogs.Maui;
 using Microsoft.Maui.Controls;
 using PublicHousingApp.Classes;
-using PublicHousingApp.PageSetups;
 using PublicHousingApp.Services;
 using PublicHousingApp.Shared.Models;
 using System;

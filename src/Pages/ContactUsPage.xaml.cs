@@ -3,9 +3,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
-using PublicHousingApp.ViewModels.Pages;
 using Microsoft.Maui.Networking;
-using PublicHousingApp.SystemServices;
 
 namespace PublicHousingApp.Pages
 {

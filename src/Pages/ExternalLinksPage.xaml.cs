@@ -1,6 +1,5 @@
 using System;
 using System.Text.RegularExpressions;
-using FreshMvvm;
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;

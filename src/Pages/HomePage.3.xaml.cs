@@ -3,7 +3,6 @@ using PublicHousingApp.PageModels;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
-using PublicHousingApp.Dtos;
 using PublicHousingApp.Interfaces;
 using ZXing.Net.Maui;
 

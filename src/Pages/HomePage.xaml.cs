@@ -27,7 +27,7 @@ public partial class HomePage : ContentPage
     private StackLayout ShowMaintButtonBack;
     private StackLayout WelcomeButton;
 
-    public HomePage(bool isLogin = false)
+    public HomePage(bool isLogin)
     {
         InitializeComponent();
         Shell.SetNavBarIsVisible(this, false);
@@ -238,6 +238,8 @@ public partial class HomePage : ContentPage
     /// <summary>
     /// Spans are set only when not 1, since 1 is already the Grid default.
     /// </summary>
+    private object LoadDetailsItemTemplate() => new RentalDetailsTemplate().LoadDataTemplate();
+
     private void AddToGrid(View view, int row, int column, int rowSpan = 1, int columnSpan = 1)
     {
         Grid.SetRow(view, row);

@@ -24,7 +24,7 @@ public class AnalyticsService : IAnalyticsService
     {
     }
 
-    public void SetException(Exception ex, bool isFatal)
+    public void SetException(Exception ex, bool isFatal = false)
     {
         // The fatal flag travels only as a string property, so it is recorded as "True" or
         // "False".

@@ -10,7 +10,7 @@ namespace PublicHousingApp.Services
 	{
 		void SetPageView(string name);
 		void SetException(string message, bool isFatal);
-		void SetException(Exception ex, bool isFatal);
+		void SetException(Exception ex, bool isFatal = false);
 		void TrackEvent(string category, string action = "", string label = "");
 		Task SetIsEnabled(bool enabled);
 	}

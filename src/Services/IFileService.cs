@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using PublicHousingApp.Classes;
-using PublicHousingApp.Controls.Classes;
 using PublicHousingApp.Models;
 
 namespace PublicHousingApp.Services

@@ -2,7 +2,9 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
+#if __ANDROID__
 using Android.Graphics;
+#endif
 
 namespace PublicHousingApp.Utilities
 {
@@ -29,6 +31,7 @@ namespace PublicHousingApp.Utilities
             newWidth = Convert.ToInt32(originalWidth * scaleFactor);
         }
 
+#if __ANDROID__
         static byte[] ResizeImageAndroid(byte[] imageData, float maxWidth, float maxHeight)
         {
             // Load the bitmap
@@ -50,6 +53,7 @@ namespace PublicHousingApp.Utilities
                 return ms.ToArray();
             }
         }
+#endif
 
         static byte[] ResizeImageAll(byte[] imageData, float maxWidth, float maxHeight)
         {

@@ -6,13 +6,13 @@ namespace PublicHousingApp.Utilities
     public class UrlConfiguration
     {
         /// <summary>
-        /// The housing self service
+        /// The housing self service; the environment variable PUBLICHOUSING_SELFSERVICE_URL points it elsewhere
         /// </summary>
-        const string HousingSelfServiceUrl = "https://selfservice.housing.example/";
+        static string HousingSelfServiceUrl => Environment.GetEnvironmentVariable("PUBLICHOUSING_SELFSERVICE_URL") ?? "https://selfservice.housing.example/";
         /// <summary>
-        /// The boan loan self service API
+        /// The boan loan self service API; the environment variable PUBLICHOUSING_BONDLOAN_URL points it elsewhere
         /// </summary>
-        const string BoanLoanSelfServiceApi = "https://bondloans.housing.example/api/SelfService/";
+        static string BoanLoanSelfServiceApi => Environment.GetEnvironmentVariable("PUBLICHOUSING_BONDLOAN_URL") ?? "https://bondloans.housing.example/api/SelfService/";
         /// <summary>
         /// The version string
         /// </summary>
@@ -20,11 +20,11 @@ namespace PublicHousingApp.Utilities
         /// <summary>
         /// The housing self service go URL
         /// </summary>
-        const string HousingSelfServiceGoUrl = HousingSelfServiceUrl + "Go/";
+        static string HousingSelfServiceGoUrl => HousingSelfServiceUrl + "Go/";
         /// <summary>
         /// The housing self service API
         /// </summary>
-        const string HousingSelfServiceApi = HousingSelfServiceUrl + "/api/" + VersionString + "/";
+        static string HousingSelfServiceApi => HousingSelfServiceUrl + "/api/" + VersionString + "/";
         /// <summary>
         /// The default emergency contact string
         /// </summary>

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Linq;
 using PublicHousingApp.Validation;
-using ValidationGroup = System.Collections.Generic.IReadOnlyDictionary<object,
-    System.Collections.Generic.IEnumerable<PublicHousingApp.Validation.ValidityResult>>;
 
 namespace PublicHousingApp.Utilities
 {

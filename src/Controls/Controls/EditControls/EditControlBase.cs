@@ -65,7 +65,16 @@ public abstract class EditControlBase : ContentView
     public const uint AnimationDuration = 200;
     protected Label bez;
 
-    public abstract Command SetFocusCommand { get; set; }
+    public abstract Command SetFocusCommand { get; }
+
+    // The derived controls hand over their placeholder label and bottom border under these names.
+    protected Label PlaceholderControl { get => bez; set => bez = value; }
+    protected Label PlaceholderLabelControl { get => bez; set => bez = value; }
+    protected BoxView BottomBorderControl { get => bfa; set => bfa = value; }
+
+    protected virtual void CalculateLayout()
+    {
+    }
 
     protected EditControlBase()
     {

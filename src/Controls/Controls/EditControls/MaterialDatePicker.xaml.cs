@@ -240,7 +240,7 @@ public partial class MaterialDatePicker : EditControlBase
     /// Colours are refreshed only while the field is unfocused, so focus styling set elsewhere is
     /// not overwritten.
     /// </summary>
-    protected virtual void CalculateLayout()
+    protected override void CalculateLayout()
     {
         if (!EntryField.IsFocused)
         {

@@ -328,7 +328,7 @@ public partial class MaterialEntry : EditControlBase
         };
     }
 
-    protected virtual void CalculateLayout()
+    protected override void CalculateLayout()
     {
         // MAUI reports bounds of -1 before the first layout pass, so no rest position or offset is
         // taken from an unmeasured label.

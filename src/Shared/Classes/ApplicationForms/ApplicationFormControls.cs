@@ -1,5 +1,4 @@
 using System.Collections;
-using PublicHousingApp.Models.Core;
 using PublicHousingApp.Validation;
 
 namespace PublicHousingApp.Shared.Classes.ApplicationForms;

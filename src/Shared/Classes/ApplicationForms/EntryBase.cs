@@ -230,5 +230,10 @@ namespace PublicHousingApp.Shared.Classes.ApplicationForms
 		{
 			PropertyChanged?.Invoke(this, eventArgs);
 		}
+
+		protected void OnPropertyChanged(string propertyName)
+		{
+			OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+		}
 	}
 }

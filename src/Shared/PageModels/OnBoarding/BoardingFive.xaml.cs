@@ -18,6 +18,12 @@ public partial class BoardingFive : ContentPage
 
         // Assigning the command here replaces the XAML binding; the page sets no BindingContext,
         // so without this line the request button would do nothing.
+        btnSkip.Command = new Command(() =>
+        {
+            analytics.TrackEvent("Onboarding", "CloseEarly", "");
+            App.SetMainPage();
+        });
+
         btnReqMaint.Command = RequestMaintenanceCommand;
     }
 

@@ -43,6 +43,15 @@ namespace PublicHousingApp.Shared.Pages.Onboarding
                 // Check welcome screen
                 _ = VersionTracking.Default.IsFirstLaunchEver;
             }
+
+            MainPage = tabbedPage;
         }
+
+        /// <summary>
+        /// The main tabs, which the app's window shows.
+        /// </summary>
+        public Page MainPage { get; }
+
+        public override string PageTitle { get; set; } = "Tenant Assist";
     }
 }

@@ -1,0 +1,9 @@
+namespace TinyMessenger
+{
+    /// <summary>
+    ///     Identifies one subscription
+    /// </summary>
+    public sealed class TinyMessageSubscriptionToken
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PublicHousingApp.Validation.Rules
+{
+	public class BaseRule
+	{
+		public bool IsEnabled { get; set; } = true;
+	}
+}
