@@ -25,7 +25,9 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
                 }
                 catch (Exception ex)
                 {
-                    Console.WriteLine($"[Error] {ex.GetType().Name}: {ex.Message}");
+                    var error = ex.GetBaseException();
+                    Console.WriteLine($"[Error] {error.GetType().Name}: {error.Message}");
+                    if (Environment.GetEnvironmentVariable("HOST_TRACE") != null) Console.WriteLine(error.StackTrace);
                 }
             }
         }) { IsBackground = true, Name = "Main" };

@@ -111,13 +111,14 @@ namespace FreshMvvm.Maui
                 ? (FreshBasePageModel)page.BindingContext
                 : (FreshBasePageModel)ActivatorUtilities.GetServiceOrCreateInstance(Services, pageModelType);
 
-            page.BindingContext = pageModel;
             pageModel.CurrentPage = page;
             pageModel.CoreMethods = new PageModelCoreMethods(page, pageModel);
             pageModel.PreviousPageModel = previousPageModel;
             pageModel.WireEvents(page);
             pageModel.Init(initData);
             pageModel.Init();
+            // Bound once Init has given the page model its data.
+            page.BindingContext = pageModel;
             return page;
         }
     }

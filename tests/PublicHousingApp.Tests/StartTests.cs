@@ -22,3 +22,63 @@ public class StartTests
         _phone.WaitFor(() => File.Exists(Path.Combine(Phone.DataFolder, "contacts.json")), "the emergency contacts saved from the server");
     }
 }
+
+[Collection("Phone")]
+public class OnboardingTests
+{
+    readonly Phone _phone;
+
+    public OnboardingTests(Phone phone) => _phone = phone;
+
+    Button Button(string name) => _phone.OnMain(() => ((Page)_phone.Host.Window.Page).FindByName<Button>(name));
+
+    [Fact]
+    public void SettingsShowsTheFiveScreensInOrderBackToTheTabs()
+    {
+        var more = _phone.ShowTab<ExtrasPageModel>("More");
+        _phone.OnMain(() => more.SelectedMenuListItem = more.Items.First(i => i.Text == "Settings"));
+        _phone.WaitFor(() => _phone.TopPage.BindingContext is ApplicationFormPageModel, "the settings form");
+        var settings = _phone.TopModel<ApplicationFormPageModel>();
+        var show = settings.Form.Pages[0].Entries.OfType<PublicHousingApp.Shared.Classes.ApplicationForms.ButtonEntry>().Single();
+        Assert.Equal("Show onboarding screens", show.Text);
+
+        _phone.Tap(show.Command);
+        Assert.IsType<BoardingOne>(_phone.OnMain(() => _phone.Host.Window.Page));
+        _phone.Tap(Button("btnNext").Command);
+        Assert.IsType<BoardingTwo>(_phone.OnMain(() => _phone.Host.Window.Page));
+        _phone.Tap(Button("btnNext").Command);
+        Assert.IsType<BoardingThree>(_phone.OnMain(() => _phone.Host.Window.Page));
+        _phone.Tap(Button("btnNext").Command);
+        Assert.IsType<BoardingFour>(_phone.OnMain(() => _phone.Host.Window.Page));
+
+        var mark = _phone.Output.Length;
+        _phone.Tap(Button("BtnAppInfo").Command);
+        _phone.WaitForOutput(mark, $"[Open] {PublicHousingApp.Utilities.UrlConfiguration.AppInfoPageUrl}");
+
+        _phone.Tap(Button("btnNext").Command);
+        Assert.IsType<BoardingFive>(_phone.OnMain(() => _phone.Host.Window.Page));
+        _phone.Tap(Button("btnReqMaint").Command);
+        _phone.WaitForOutput(mark, $"[Open] {PublicHousingApp.Utilities.UrlConfiguration.RequestForMaintenanceUrl}");
+
+        _phone.Tap(Button("btnFinish").Command);
+        Assert.IsAssignableFrom<TabbedPage>(_phone.OnMain(() => _phone.Host.Window.Page));
+    }
+
+    [Fact]
+    public void SkipAndShowMeReturnToTheTabs()
+    {
+        var analytics = _phone.Host.MauiApp.Services.GetRequiredService<PublicHousingApp.Services.IAnalyticsService>();
+        foreach (var (screen, button) in new (Func<Page>, string)[]
+                 {
+                     (() => new BoardingOne(analytics), "btnnextinDesc"),
+                     (() => new BoardingOne(analytics), "btnSkip"),
+                     (() => new BoardingTwo(analytics), "btnSkip"),
+                     (() => new BoardingFive(analytics), "btnSkip"),
+                 })
+        {
+            _phone.OnMain(() => App.setCurrentPage(screen()));
+            _phone.Tap(Button(button).Command);
+            Assert.IsAssignableFrom<TabbedPage>(_phone.OnMain(() => _phone.Host.Window.Page));
+        }
+    }
+}
