@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
+using PublicHousingApp.Classes;
 
 namespace PublicHousingApp.Validation
 {
@@ -14,7 +15,7 @@ namespace PublicHousingApp.Validation
 		T value;
 		bool isValid = true;
 		bool isDisabled;
-		bool isRequired = true;
+		bool isRequired;
 		ObservableCollection<string> errors = new ObservableCollection<string>();
 
 		public event PropertyChangedEventHandler PropertyChanged;
@@ -79,7 +80,8 @@ namespace PublicHousingApp.Validation
 		}
 
 		/// <summary>
-		/// Rules that check a value is present run only while this is set.
+		/// A required value must be given; rules that check a value is present run only while
+		/// this is set.
 		/// </summary>
 		[JsonIgnore]
 		public bool IsRequired
@@ -101,12 +103,22 @@ namespace PublicHousingApp.Validation
 			{
 				foreach (var rule in Validations.Where(r => r.IsEnabled && (IsRequired || !r.IsCheckingForRequired) && !r.Check(Value)))
 					Errors.Add(rule.ValidationMessage);
+				if (IsRequired && !Errors.Any() && IsEmpty(Value))
+					Errors.Add("This field is required.");
 			}
 
 			IsValid = !Errors.Any();
 			RaisePropertyChanged(nameof(FirstError));
 			return IsValid;
 		}
+
+		static bool IsEmpty(T value) => value switch
+		{
+			null => true,
+			string text => string.IsNullOrWhiteSpace(text),
+			PickerItem item => item.Id == -1,
+			_ => false,
+		};
 
 		protected void RaisePropertyChanged([CallerMemberName] string propertyName = null)
 		{

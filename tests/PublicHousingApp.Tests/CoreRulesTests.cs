@@ -12,13 +12,14 @@ public class CoreRulesTests
     public void PersonNeedsNamesOnePhoneNumberAndNoFutureBirthDate()
     {
         var person = new ValidatablePerson();
+        // Required as its form entry makes it.
+        person.FirstName.IsRequired = true;
         Assert.False(person.FirstName.Validate());
         Assert.Equal("First name can't be blank.", person.FirstName.FirstError);
         person.FirstName.Value = "Jo";
         Assert.True(person.FirstName.Validate());
 
         // A name is only required where its entry is required.
-        person.LastName.IsRequired = false;
         Assert.True(person.LastName.Validate());
 
         Assert.False(person.Validate());
@@ -28,6 +29,7 @@ public class CoreRulesTests
         person.MainContactNumber.Value = "12345";
         Assert.False(person.MainContactNumber.Validate());
 
+        person.DOB.IsRequired = true;
         person.DOB.Value = DateTime.Today.AddDays(1);
         Assert.False(person.DOB.Validate());
         Assert.Contains("Date of Birth must not be in the future.", person.DOB.Errors);
@@ -66,6 +68,14 @@ public class CoreRulesTests
         model.HandleReverseInit(subForm);
 
         Assert.Single(model.AllHouseholdMembers.Value);
+        // A required value with no rule of its own must still be given, as the sub-form asks.
+        var origin = model.AllHouseholdMembers.Value[0].IndigenousOrigin;
+        origin.IsRequired = true;
+        Assert.False(origin.Validate());
+        origin.Value = new PickerItem(-1, " ");
+        Assert.False(origin.Validate());
+        origin.Value = new PickerItem(2, "Aboriginal");
+        Assert.True(origin.Validate());
         Assert.NotNull(model.AllHouseholdMembers.Value[0].DeleteCommand);
         Assert.True(model.AllHouseholdMembers.IsValid);
     }

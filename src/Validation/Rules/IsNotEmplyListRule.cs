@@ -6,6 +6,6 @@ namespace PublicHousingApp.Validation.Rules
 
 		public bool Check(IEnumerable<T> value) => value != null && value.Any();
 
-		public bool IsCheckingForRequired => true;
+		public bool IsCheckingForRequired { get; }
 	}
 }
