@@ -27,10 +27,25 @@ public partial class ApplicationFormPage : ContentPage
     void ShowSelectedPage(object sender, PropertyChangedEventArgs args)
     {
         var model = (ApplicationFormPageModel)sender;
-        if (args.PropertyName != nameof(ApplicationFormPageModel.Form) && args.PropertyName != nameof(ApplicationFormPageModel.SelectedPageIndex))
+        if (args.PropertyName == nameof(ApplicationFormPageModel.Form))
+        {
+            // One stack of entries a form page, kept while the form shows, so the entries keep
+            // their values when the user moves between pages.
+            PagesLayout.Children.Clear();
+            foreach (var page in model.Form?.Pages ?? new())
+            {
+                var entries = new VerticalStackLayout { Spacing = 5 };
+                BindableLayout.SetItemTemplateSelector(entries, (DataTemplateSelector)Resources["EntryTemplateSelector"]);
+                BindableLayout.SetItemsSource(entries, page.Entries);
+                PagesLayout.Children.Add(entries);
+            }
+        }
+        else if (args.PropertyName != nameof(ApplicationFormPageModel.SelectedPageIndex))
+        {
             return;
+        }
 
-        var pages = model.Form?.Pages;
-        BindableLayout.SetItemsSource(EntriesLayout, pages != null && model.SelectedPageIndex < pages.Count ? pages[model.SelectedPageIndex].Entries : null);
+        for (var i = 0; i < PagesLayout.Children.Count; i++)
+            ((VisualElement)PagesLayout.Children[i]).IsVisible = i == model.SelectedPageIndex;
     }
 }
