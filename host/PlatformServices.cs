@@ -41,7 +41,7 @@ static class PlatformServices
     {
         Console.WriteLine($"[Pick] {what}: type a file path (empty to cancel)");
         var path = Console.In.ReadLine()?.Trim();
-        return string.IsNullOrEmpty(path) ? null : new FileResult(path);
+        return string.IsNullOrEmpty(path) ? null : PickedFile.Create(path);
     }
 
     /// <summary>

@@ -25,6 +25,9 @@ namespace PublicHousingApp.Models
 
 		public AskUsAQuestionModel(IUserDialogs userDialogs)
 		{
+			// A draft read back from its file is made by JSON, which has no dialogs to hand in.
+			userDialogs ??= AcrCustom.GetAcrDialog();
+
 			// Starting 28 seconds in the past makes the first crisis notice available about 2
 			// seconds after the model is built, not 30. For example, a model built at 10:00:00
 			// stamps 09:59:32, which allows a notice after 10:00:02.

@@ -152,4 +152,229 @@ public class FormTests
 
     static IEnumerable<Element> Descendants(Element element) =>
         element.LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+    void FillContact(BaseModel model, ValidatablePerson tenant, PublicHousingApp.Validation.ValidatableObject<PickerItem> howToContact)
+    {
+        FillTenant(tenant);
+        Set(howToContact, model.HowCanConnect[2]);
+    }
+
+    [Fact]
+    public async Task RemoveHouseholdMemberFormIsSentWithTheMemberLeaving()
+    {
+        await new FileService().DeleteModel<RemoveHouseholdMemberModel>();
+        var mark = _phone.Output.Length;
+        // The start notice asks Ok or Contact.
+        _phone.Answer("1");
+        var page = Open<PublicHousingPageModel>("Services", "Remove household member");
+        _phone.WaitForOutput(mark, "[Confirm] Use this form to let us know who has moved out of your home.");
+        var form = page.Form;
+        var model = (RemoveHouseholdMemberModel)form.Model;
+        Assert.Equal(new[] { "Details", "Address", "Tenants", "Attach", "Confirm" }, form.Pages.Select(p => p.Title));
+
+        Set(model.RentalAgreementNumber, "100200300");
+        FillContact(model, model.Tenant, model.HowToContact);
+        FillAddress(model.PropertyAddress);
+        Set(model.IsPostalAddressSameAsPropertyAddress, true);
+
+        _phone.Tap(Button(form, "Remove household member").Command);
+        _phone.WaitFor(() => _phone.TopModel<ApplicationFormPageModel>()?.Form != form, "the member sub-form");
+        var subPage = _phone.TopModel<ApplicationFormPageModel>();
+        var subModel = (RemoveHouseholdMemberAddMemberModel)subPage.Form.Model;
+        // Ok with the member's details missing keeps the sub-form open.
+        mark = _phone.Output.Length;
+        _phone.Tap(subPage.CommitCommand);
+        _phone.WaitForOutput(mark, "[Alert] There are validation errors. Please fix them before closing.");
+        Set(subModel.Tenant.FirstName, "Sam");
+        Set(subModel.Tenant.LastName, "Citizen");
+        Set(subModel.Tenant.DOB, new DateTime(1999, 9, 9));
+        Set(subModel.Tenant.DateMoveOut, new DateTime(2026, 12, 1));
+        Set(subModel.IsLegalTenant, new PickerItem(2, "No"));
+        _phone.Tap(subPage.CommitCommand);
+        _phone.WaitFor(() => model.AllHouseholdMembers.Value.Count == 1, "the member in the list");
+        Set(model.IAgree, true);
+
+        var reference = Submit(page, "2");
+
+        var sent = File.ReadAllText(Path.Combine(_phone.SubmissionsFolder, reference, "RemoveHouseholdMember.json"));
+        Assert.Contains("\"FirstName\":\"Sam\",\"LastName\":\"Citizen\"", sent);
+        Assert.Contains("\"DateMoveOut\":\"2026-12-01\"", sent);
+        // Saved for later: the next opening shows the answers.
+        Assert.Equal("Sam", (await new FileService().LoadModel<RemoveHouseholdMemberModel>()).AllHouseholdMembers.Value.Single().FirstName.Value);
+    }
+
+    [Fact]
+    public async Task UpdateContactDetailsNeedsADetailToUpdateAndSendsIt()
+    {
+        await new FileService().DeleteModel<UpdateContactDetailsModel>();
+        var page = Open<PublicHousingPageModel>("Services", "Update your contact details");
+        var form = page.Form;
+        var model = (UpdateContactDetailsModel)form.Model;
+        Set(model.ApplicantType, model.TenantTypes[1]);
+        Set(model.RentalAgreementNumber, "100200300");
+        FillContact(model, model.Tenant, model.HowToContact);
+        FillAddress(model.PropertyAddress);
+        Set(model.IsPostalAddressSameAsPropertyAddress, true);
+        Set(model.IAgree, true);
+
+        var mark = _phone.Output.Length;
+        _phone.Tap(page.CommitCommand);
+        _phone.WaitForOutput(mark, "There is a problem on page 3 - Contact Details.");
+        Assert.Equal("Please choose at least one item to update", model.FirstError);
+
+        // The chosen detail becomes required.
+        Set(model.IsUpdateEmailAddress, true);
+        mark = _phone.Output.Length;
+        _phone.Tap(page.CommitCommand);
+        _phone.WaitForOutput(mark, "There is a problem on page 3 - Contact Details.");
+        Set(model.UpdatedTenant.Email, "jo@example.com");
+
+        var reference = Submit(page, "1");
+
+        Assert.Contains("\"NewEmail\":\"jo@example.com\"", File.ReadAllText(Path.Combine(_phone.SubmissionsFolder, reference, "UpdateDetails.json")));
+    }
+
+    [Fact]
+    public async Task AwayNoticeNeedsToNotBeforeFromAndIsSent()
+    {
+        await new FileService().DeleteModel<NotifyAwayModel>();
+        var mark = _phone.Output.Length;
+        var page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
+        _phone.WaitForOutput(mark, "[Alert] Use this form to notify us when you are going away from your home.");
+        var model = (NotifyAwayModel)page.Form.Model;
+
+        Set(model.FromDate, new DateTime(2027, 2, 10));
+        Set(model.ToDate, new DateTime(2027, 2, 1));
+        Set(model.Reason, model.Reasons[2]);
+        _phone.Tap(page.NextCommand);
+        Assert.True(_phone.OnMain(() => page.Form.Pages[0].HasError));
+        Assert.Equal("To date must be after the From date.", model.ToDate.FirstError);
+        Set(model.ToDate, new DateTime(2027, 3, 1));
+
+        Set(model.TemporaryAddress, "3 Beach Road, Noosa");
+        Set(model.TemporaryTenant.MainContactNumber, "0412 345 678");
+        Set(model.ContactPersonName, "Pat Citizen");
+        Set(model.ContactPersonDOB, new DateTime(1970, 1, 1));
+        Set(model.ContactPersonAddress, "5 Queen Street");
+        Set(model.ContactPersonPhone, "07 3000 1111");
+        Set(model.RentalAgreementNumber, "100200300");
+        FillContact(model, model.Tenant, model.HowToContact);
+        FillAddress(model.PropertyAddress);
+        Set(model.IsPostalAddressSameAsPropertyAddress, true);
+        Set(model.IAgree, true);
+
+        var reference = Submit(page, "1");
+
+        var sent = File.ReadAllText(Path.Combine(_phone.SubmissionsFolder, reference, "Absence.json"));
+        Assert.Contains("\"From\":\"2027-02-10\",\"To\":\"2027-03-01\",\"ReasonId\":4", sent);
+    }
+
+    [Fact]
+    public async Task QuestionTopicsOneAndTwoShowTheirCrisisAlertsAlsoOnARestoredDraft()
+    {
+        await new FileService().DeleteModel<AskUsAQuestionModel>();
+        var page = Open<ContactUsPageModel>("Contacts", "Ask us a question");
+        var model = (AskUsAQuestionModel)page.Form.Model;
+
+        // A crisis notice can first show two seconds after the form opens.
+        Thread.Sleep(2100);
+        var mark = _phone.Output.Length;
+        Set(model.EnquiryTopic, model.EnquiryTopics[1]);
+        _phone.WaitForOutput(mark, "[Alert] If you are experiencing domestic and family violence");
+        Set(model.EnquiryTopic, model.EnquiryTopics[3]);
+
+        // Saved for later, then opened again from its file.
+        _phone.Answer("1");
+        _phone.Tap(page.CloseCommand);
+        _phone.WaitFor(() => _phone.TopPage is ContactUsPage, "the menu");
+        page = Open<ContactUsPageModel>("Contacts", "Ask us a question");
+        model = (AskUsAQuestionModel)page.Form.Model;
+        Assert.Equal(3, model.EnquiryTopic.Value.Id);
+        Thread.Sleep(2100);
+        mark = _phone.Output.Length;
+        Set(model.EnquiryTopic, model.EnquiryTopics[2]);
+        _phone.WaitForOutput(mark, "[Alert] If you are homeless or at risk of homelessness");
+
+        Set(model.ApplicantType, model.TenantTypes[1]);
+        Set(model.RentalAgreementNumber, "100200300");
+        FillContact(model, model.Tenant, model.HowToContact);
+        FillAddress(model.PropertyAddress);
+        Set(model.IsPostalAddressSameAsPropertyAddress, true);
+        Set(model.Enquiry, "When is my next inspection?");
+        Set(model.IAgree, true);
+
+        var reference = Submit(page, "1");
+
+        Assert.Contains("\"Enquiry\":\"When is my next inspection?\"", File.ReadAllText(Path.Combine(_phone.SubmissionsFolder, reference, "AssistanceRequest.json")));
+    }
+
+    [Fact]
+    public async Task CloseSavesOrDeletesTheDraftAndSleepSavesTheOpenForm()
+    {
+        await new FileService().DeleteModel<NotifyAwayModel>();
+        var page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
+        Set(((NotifyAwayModel)page.Form.Model).TemporaryAddress, "Saved address");
+        _phone.Answer("1");
+        _phone.Tap(page.CloseCommand);
+        _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+
+        page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
+        var model = (NotifyAwayModel)page.Form.Model;
+        Assert.Equal("Saved address", model.TemporaryAddress.Value);
+        // The restored form shows its answers in its entries.
+        Assert.Contains(_phone.OnMain(() => Descendants(_phone.TopPage).OfType<PublicHousingApp.Controls.Controls.EditControls.MaterialEntry>().Select(e => e.Text).ToList()), t => t == "Saved address");
+
+        Set(model.TemporaryAddress, "Asleep address");
+        _phone.Host.Sleep();
+        _phone.WaitFor(() => File.ReadAllText(Path.Combine(Phone.DataFolder, "NotifyAwayModel", "questionnaire.json")).Contains("Asleep address"), "the form saved on sleep");
+
+        _phone.Answer("2");
+        _phone.Tap(page.CloseCommand);
+        _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+        Assert.Null(await new FileService().LoadModel<NotifyAwayModel>());
+    }
+
+    [Fact]
+    public async Task AttachmentsArePickedWithTheirSizeRefusedOverTenMegabytesAndDeletedAfterAsking()
+    {
+        await new FileService().DeleteModel<NotifyAwayModel>();
+        var page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
+        var model = (NotifyAwayModel)page.Form.Model;
+        var add = page.Form.Pages.SelectMany(p => p.Entries).OfType<AttachmentEntry>().Single().AddAttachmentCommand;
+        string File(string name, int bytes)
+        {
+            var path = Path.Combine(Phone.DataFolder, name);
+            System.IO.File.WriteAllBytes(path, new byte[bytes]);
+            return path;
+        }
+
+        _phone.Answer("1", File("lease.pdf", 2000));
+        _phone.Tap(add);
+        _phone.WaitFor(() => model.Attachments.Count == 1, "the document");
+        _phone.Answer("2", File("photo.jpg", 3000));
+        _phone.Tap(add);
+        _phone.WaitFor(() => model.Attachments.Count == 2, "the photo");
+        _phone.Answer("3", File("camera.jpg", 4000));
+        _phone.Tap(add);
+        _phone.WaitFor(() => model.Attachments.Count == 3, "the photo taken");
+        Assert.Equal(new long[] { 2000, 3000, 4000 }, _phone.OnMain(() => model.Attachments.Select(a => a.FileSize.Value).ToArray()));
+        Assert.Equal(new[] { "lease.pdf", "photo.jpg", "camera.jpg" }, _phone.OnMain(() => model.Attachments.Select(a => a.Title).ToArray()));
+
+        var mark = _phone.Output.Length;
+        _phone.Answer("1", File("big.pdf", 11 * 1048576));
+        _phone.Tap(add);
+        _phone.WaitForOutput(mark, "Total size of all attachments must be less than 10 MB\nThis file is 11.0MB and the total (including this file) is 11.0MB.");
+        Assert.Equal(3, _phone.OnMain(() => model.Attachments.Count));
+
+        _phone.Answer("2");
+        _phone.Tap(model.Attachments[0].DeleteCommand);
+        _phone.WaitForOutput(mark, "[Confirm] Are you sure you want to remove this attachment?");
+        _phone.Answer("1");
+        _phone.Tap(model.Attachments[0].DeleteCommand);
+        _phone.WaitFor(() => model.Attachments.Count == 2, "the attachment deleted");
+
+        _phone.Answer("2");
+        _phone.Tap(page.CloseCommand);
+        _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+    }
 }
