@@ -27,7 +27,6 @@ public sealed class MainLoop : SynchronizationContext, IDispatcher, IDispatcherP
                 {
                     var error = ex.GetBaseException();
                     Console.WriteLine($"[Error] {error.GetType().Name}: {error.Message}");
-                    if (Environment.GetEnvironmentVariable("HOST_TRACE") != null) Console.WriteLine(error.StackTrace);
                 }
             }
         }) { IsBackground = true, Name = "Main" };

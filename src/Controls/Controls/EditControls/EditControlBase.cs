@@ -1,5 +1,6 @@
 using System;
 using Microsoft.Maui.Controls.Xaml;
+using PublicHousingApp.Validation;
 
 namespace PublicHousingApp.Controls.Controls.EditControls;
 
@@ -74,6 +75,25 @@ public abstract class EditControlBase : ContentView
 
     protected virtual void CalculateLayout()
     {
+    }
+
+    /// <summary>
+    /// Shows the validatable's value, first error and validity, now and whenever they change.
+    /// </summary>
+    protected void Follow(IValidity validatable, Action showValue)
+    {
+        showValue();
+        Error = validatable.FirstError;
+        IsValid = validatable.IsValid;
+        validatable.PropertyChanged += (sender, args) =>
+        {
+            if (args.PropertyName == "Value")
+                showValue();
+            else if (args.PropertyName == nameof(IValidity.FirstError))
+                Error = validatable.FirstError;
+            else if (args.PropertyName == nameof(IValidity.IsValid))
+                IsValid = validatable.IsValid;
+        };
     }
 
     protected EditControlBase()

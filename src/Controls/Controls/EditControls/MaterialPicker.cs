@@ -13,21 +13,8 @@ public class MaterialPicker : EditControlBase
         propertyChanged: (bindable, oldVal, newVal) =>
         {
             var picker = (MaterialPicker)bindable;
-            if (newVal is not ValidatableObject<PickerItem> validatable)
-                return;
-
-            picker.ShowValue();
-            picker.Error = validatable.FirstError;
-            picker.IsValid = validatable.IsValid;
-            validatable.PropertyChanged += (sender, args) =>
-            {
-                if (args.PropertyName == nameof(ValidatableObject<PickerItem>.Value))
-                    picker.ShowValue();
-                else if (args.PropertyName == nameof(ValidatableObject<PickerItem>.FirstError))
-                    picker.Error = validatable.FirstError;
-                else if (args.PropertyName == nameof(ValidatableObject<PickerItem>.IsValid))
-                    picker.IsValid = validatable.IsValid;
-            };
+            if (newVal is ValidatableObject<PickerItem> validatable)
+                picker.Follow(validatable, picker.ShowValue);
         });
 
     public static BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable<object>), typeof(MaterialPicker),

@@ -12,21 +12,8 @@ public class SwitchView : EditControlBase
         propertyChanged: (bindable, oldVal, newVal) =>
         {
             var view = (SwitchView)bindable;
-            if (newVal is not ValidatableObject<bool> validatable)
-                return;
-
-            view._switch.IsToggled = validatable.Value;
-            view.Error = validatable.FirstError;
-            view.IsValid = validatable.IsValid;
-            validatable.PropertyChanged += (sender, args) =>
-            {
-                if (args.PropertyName == nameof(ValidatableObject<bool>.Value))
-                    view._switch.IsToggled = validatable.Value;
-                else if (args.PropertyName == nameof(ValidatableObject<bool>.FirstError))
-                    view.Error = validatable.FirstError;
-                else if (args.PropertyName == nameof(ValidatableObject<bool>.IsValid))
-                    view.IsValid = validatable.IsValid;
-            };
+            if (newVal is ValidatableObject<bool> validatable)
+                view.Follow(validatable, () => view._switch.IsToggled = validatable.Value);
         });
 
     readonly Switch _switch = new Switch { HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
