@@ -241,4 +241,25 @@ public class HomeTests
             _phone.Restart();
         }
     }
+
+    [Fact]
+    public async Task SelectedLoginPrefillsANewForm()
+    {
+        AddLogin(Home());
+        await new PublicHousingApp.DataServices.FileService().DeleteModel<PublicHousingApp.Models.NotifyAwayModel>();
+        var services = _phone.ShowTab<PublicHousingPageModel>("Services");
+
+        _phone.OnMain(() => services.SelectedMenuListItem = services.Items.Single(i => i.Text == "Tell us if you'll be away"));
+
+        _phone.WaitFor(() => _phone.TopPage is ApplicationFormPage, "the form");
+        var page = _phone.TopModel<ApplicationFormPageModel>();
+        var model = (PublicHousingApp.Models.NotifyAwayModel)page.Form.Model;
+        Assert.Equal("100200300", model.RentalAgreementNumber.Value);
+        Assert.Equal("Jo", model.Tenant.FirstName.Value);
+        Assert.Equal("Citizen", model.Tenant.LastName.Value);
+        Assert.Equal(new DateTime(1980, 5, 17), model.Tenant.DOB.Value);
+        _phone.Answer("2");
+        _phone.Tap(page.CloseCommand);
+        _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+    }
 }
