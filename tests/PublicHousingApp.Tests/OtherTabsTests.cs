@@ -25,10 +25,10 @@ public class OtherTabsTests
     }
 
     [Fact]
-    public void EmergencyContactsOfferTheSavedContactsElseTheBuiltInList()
+    public async Task EmergencyContactsOfferTheSavedContactsElseTheBuiltInList()
     {
         var contacts = _phone.ShowTab<ContactUsPageModel>("Contacts");
-        new PublicHousingApp.Services.WebService(new PublicHousingApp.DataServices.FileService()).GetEmergencyContacts().GetAwaiter().GetResult();
+        await new PublicHousingApp.Services.WebService(new PublicHousingApp.DataServices.FileService()).GetEmergencyContacts();
         var mark = _phone.Output.Length;
         _phone.Answer("2");
         TapRow(contacts, "Emergency contacts");
