@@ -51,7 +51,7 @@ namespace PublicHousingApp.Controls
 				var content = ItemTemplate.CreateContent();
 				var view = content is ViewCell cell ? cell.View : (View)content;
 				view.BindingContext = item;
-				var tap = new TapGestureRecognizer { CommandParameter = item };
+				var tap = new TapGestureRecognizer();
 				tap.Tapped += (sender, args) => Command?.Execute(item);
 				view.GestureRecognizers.Add(tap);
 				Children.Add(view);
