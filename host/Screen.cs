@@ -5,8 +5,11 @@ namespace PublicHousingApp.Host;
 /// </summary>
 static class Screen
 {
+    static Window _window;
+
     public static void Watch(Window window)
     {
+        _window = window;
         window.PropertyChanged += (sender, args) =>
         {
             if (args.PropertyName == nameof(Window.Page))
@@ -20,29 +23,37 @@ static class Screen
     static void Show(Window window)
     {
         var page = window.Navigation.ModalStack.LastOrDefault() ?? window.Page;
-        Follow(page, window);
+        Follow(page);
         Console.WriteLine($"[Screen] {Describe(page)}");
     }
 
-    static void Follow(Page page, Window window)
+    /// <summary>
+    /// Handlers are static methods, so taking one off before adding it again keeps one per page.
+    /// </summary>
+    static void Follow(Page page)
     {
         if (page is TabbedPage tabs)
         {
             tabs.CurrentPageChanged -= OnTabChanged;
             tabs.CurrentPageChanged += OnTabChanged;
             foreach (var child in tabs.Children)
-                Follow(child, window);
+                Follow(child);
         }
         else if (page is NavigationPage navigation)
         {
-            navigation.Pushed -= OnNavigated;
-            navigation.Pushed += OnNavigated;
-            navigation.Popped -= OnNavigated;
-            navigation.Popped += OnNavigated;
+            // Without a platform handler a navigation page raises no Pushed or Popped; its current
+            // page changes once for each push or pop.
+            navigation.PropertyChanged -= OnNavigated;
+            navigation.PropertyChanged += OnNavigated;
         }
+    }
 
-        void OnTabChanged(object sender, EventArgs e) => Show(window);
-        void OnNavigated(object sender, NavigationEventArgs e) => Show(window);
+    static void OnTabChanged(object sender, EventArgs e) => Show(_window);
+
+    static void OnNavigated(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        if (e.PropertyName == nameof(NavigationPage.CurrentPage))
+            Show(_window);
     }
 
     static string Describe(Page page) => page switch

@@ -1,7 +1,7 @@
 // Stand-in for the Controls.UserDialogs.Maui package, which no registry serves. The console is the
 // phone's screen: alerts, toasts and loading print their text; a confirm prints its question and
 // choices and reads the answer from standard input; an action sheet prints its options numbered and
-// runs the one read. Only the members the app calls are here.
+// runs the one read on the main thread. Only the members the app calls are here.
 using Microsoft.Extensions.DependencyInjection;
 
 namespace Controls.UserDialogs.Maui
@@ -129,9 +129,11 @@ namespace Controls.UserDialogs.Maui
                 var options = config.Options.ToList();
                 if (config.Destructive != null)
                     options.Add(config.Destructive);
-                var chosen = Choose(config.Title ?? config.Message, options.Select(o => o.Text).ToArray());
-                if (chosen >= 0)
-                    options[chosen].Action?.Invoke();
+                var title = string.IsNullOrEmpty(config.Title) || string.IsNullOrEmpty(config.Message) ? config.Title ?? config.Message : $"{config.Title}: {config.Message}";
+                var chosen = Choose(title, options.Select(o => o.Text).ToArray());
+                // As on a phone, the chosen option runs on the main thread.
+                if (chosen >= 0 && options[chosen].Action != null)
+                    MainThread.BeginInvokeOnMainThread(options[chosen].Action);
             });
             return null;
         }

@@ -1,14 +1,20 @@
 // Stand-in for the Microsoft.AppCenter, .Analytics and .Crashes packages, which no registry serves.
-// Events and errors print a line each while collection is enabled; SetEnabledAsync switches that.
+// Events and errors print a line each while collection is enabled; SetEnabledAsync switches that,
+// and the switch is kept in the app's data folder between starts of the app, as the package keeps it.
 namespace Microsoft.AppCenter
 {
     public static class AppCenter
     {
-        public static bool IsEnabled { get; private set; } = true;
+        static string DisabledFile => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AppCenter.disabled");
+
+        public static bool IsEnabled => !File.Exists(DisabledFile);
 
         public static Task SetEnabledAsync(bool enabled)
         {
-            IsEnabled = enabled;
+            if (enabled)
+                File.Delete(DisabledFile);
+            else
+                File.WriteAllText(DisabledFile, "");
             return Task.CompletedTask;
         }
 

@@ -131,7 +131,13 @@ public class FormTests
 
         var evidence = Path.Combine(Phone.DataFolder, "payslip.pdf");
         await File.WriteAllTextAsync(evidence, "payslip");
-        _phone.OnMain(() => model.Attachments.Add(new ValidatableFile { FileName = evidence, FileSize = new() { Value = 7 } }));
+        // The sheet's chosen option runs on the main thread, as the page's own changes do.
+        var addedOnMainThread = false;
+        _phone.OnMain(() => model.Attachments.CollectionChanged += (sender, args) => addedOnMainThread = MainThread.IsMainThread);
+        _phone.Answer("1", evidence);
+        _phone.Tap(form.Pages[3].Entries.OfType<AttachmentEntry>().Single().AddAttachmentCommand);
+        _phone.WaitFor(() => model.Attachments.Count == 1, "the evidence attached");
+        Assert.True(addedOnMainThread);
         Set(model.IAgree, true);
 
         var reference = Submit(page, "1");

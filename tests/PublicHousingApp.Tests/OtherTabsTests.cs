@@ -33,6 +33,7 @@ public class OtherTabsTests
         _phone.Answer("2");
         TapRow(contacts, "Emergency contacts");
         _phone.WaitForOutput(mark, "[Open] tel:1800811811");
+        Assert.Contains("[Choose] Emergency contacts: If you are in immediate danger call 000 now!", _phone.Output.Since(mark));
         Assert.Contains("  4) Housing help after a disaster", _phone.Output.Since(mark));
 
         mark = _phone.Output.Length;
@@ -119,6 +120,16 @@ public class OtherTabsTests
         _phone.Tap(page.CommitCommand);
         _phone.WaitFor(() => _phone.TopPage is ExtrasPage, "the form closed");
         Assert.DoesNotContain("[AppCenter]", _phone.Output.Since(mark));
+
+        // The next start of the app, on the same phone, stays opted out.
+        var start = new System.Diagnostics.ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory.Replace(Path.Combine("tests", "PublicHousingApp.Tests"), "host"), "PublicHousingApp.Host.dll")) { RedirectStandardInput = true, RedirectStandardOutput = true };
+        using (var app = System.Diagnostics.Process.Start(start))
+        {
+            app.StandardInput.Close();
+            var screen = app.StandardOutput.ReadToEnd();
+            Assert.Contains("[Screen] tabs", screen);
+            Assert.DoesNotContain("[AppCenter]", screen);
+        }
 
         TapRow(more, "Settings");
         _phone.WaitFor(() => _phone.TopPage is ApplicationFormPage, "the settings form");

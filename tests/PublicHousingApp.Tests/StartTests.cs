@@ -82,3 +82,30 @@ public class OnboardingTests
         }
     }
 }
+
+[Collection("Phone")]
+public class ScreenTests
+{
+    readonly Phone _phone;
+
+    public ScreenTests(Phone phone) => _phone = phone;
+
+    [Fact]
+    public void EveryChangeOfTheScreenPrintsOneLine()
+    {
+        var home = _phone.ShowTab<HomePageModel>("Home");
+        var mark = _phone.Output.Length;
+        foreach (var title in new[] { "Services", "Contacts", "Home", "More", "Home" })
+            _phone.OnMain(() => _phone.Tabs.CurrentPage = _phone.Tabs.Children.First(c => c.Title == title));
+        _phone.Tap(home.AddLoginCommand);
+        _phone.WaitFor(() => _phone.TopPage is PublicHousingApp.Pages.LoginPage, "the login page");
+        _phone.OnMain(() => ((NavigationPage)_phone.Tabs.CurrentPage).PopAsync(false));
+        Thread.Sleep(200);
+
+        var lines = _phone.Output.Since(mark).Split('\n').Where(l => l.StartsWith("[Screen]")).ToArray();
+        Assert.Equal(7, lines.Length);
+        Assert.Contains("Services selected", lines[0]);
+        Assert.Contains("Home selected: LoginPage", lines[5]);
+        Assert.Contains("Home selected: HomePage", lines[6]);
+    }
+}
