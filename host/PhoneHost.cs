@@ -48,4 +48,13 @@ public sealed class PhoneHost
         ((IWindow)Window).Deactivated();
         ((IWindow)Window).Stopped();
     });
+
+    /// <summary>
+    /// The user comes back to the app.
+    /// </summary>
+    public void Resume() => MainLoop.Invoke(() =>
+    {
+        ((IWindow)Window).Resumed();
+        ((IWindow)Window).Activated();
+    });
 }

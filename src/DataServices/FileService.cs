@@ -71,7 +71,12 @@ public class FileService : IFileService
         using (var file = File.OpenText(filePath))
         {
             var text = await file.ReadToEndAsync();
-            return JsonConvert.DeserializeObject<T>(text);
+            var model = JsonConvert.DeserializeObject<T>(text);
+            // Attachments are not in the saved JSON; they are the files kept in the model's
+            // Attachments folder.
+            foreach (var fileName in await GetPhotos(model))
+                model.Attachments.Add(new ValidatableFile { FileName = fileName, FileSize = new Validation.ValidatableObject<long> { Value = new FileInfo(fileName).Length } });
+            return model;
         }
     }
 

@@ -148,13 +148,14 @@ namespace PublicHousingApp.PageModels
 			_fileService = fileService;
 			_dialogs = dialogs;
             _messageHub = messageHub;
-            // The subscription token is held in a field so the subscription can be identified
-            // later; the handler reads Form at message time, so a Form still null then would
-            // throw.
+            // The subscription token is held in a field so the subscription can be ended once the
+            // form's page is closed; the handler reads Form at message time, so a Form still null
+            // then would throw.
             _sleepMessage = _messageHub.Subscribe<SleepMessage>(async (message) =>
             {
                 await _fileService.SaveModel(Form.Model);
             });
+            PageWasPopped += (sender, args) => _messageHub.Unsubscribe(_sleepMessage);
 
             // Init may later swap this in for the form's own CloseCommand, so this is only the
             // default.

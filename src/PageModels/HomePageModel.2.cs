@@ -397,8 +397,10 @@ public partial class HomePageModel : BasePageModel
                 var selectedItem = SelectedItem;
                 this.RentalItems.Remove(selectedItem);
                 // Selects the new last item; with an empty list this becomes -1, which makes
-                // SelectedItem null.
+                // SelectedItem null. It is raised even when the index stays the same, so
+                // App.CurrentDetails follows the item now selected.
                 SelectedIndex = RentalItems.Count - 1;
+                RaisePropertyChanged(nameof(SelectedIndex));
                 await _fileService.SaveItem(this.RentalItems.ToArray(), "RentalItems");
 
                 // Only the identity fields are kept in LastLogin, not the balance or barcode.

@@ -17,8 +17,9 @@ public partial class ExternalLinksPage
 
         WebView.Navigating += (s, e) =>
         {
-            // Any URL that fails the government check, including relative, non-HTTP(S) or
-            // unparsable ones, is handed to the device and the in-app navigation is cancelled.
+            // Any URL that fails the government check (a gov.au host or the page's own host),
+            // including relative, non-HTTP(S) or unparsable ones, is handed to the device and the
+            // in-app navigation is cancelled.
             if (!IsGovernmentAddress(e.Url))
             {
                 try
@@ -48,9 +49,10 @@ public partial class ExternalLinksPage
         if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps)
             return false;
         var host = uri.Host;
-        // Matches "gov.au" itself or any subdomain; "evilgov.au" fails because the suffix must
-        // start with a dot.
+        // Matches "gov.au" itself or any subdomain, and the host of the page's own address;
+        // "evilgov.au" fails because the suffix must start with a dot.
         return host.Equals("gov.au", StringComparison.OrdinalIgnoreCase)
-            || host.EndsWith(".gov.au", StringComparison.OrdinalIgnoreCase);
+            || host.EndsWith(".gov.au", StringComparison.OrdinalIgnoreCase)
+            || host.Equals(new Uri(Utilities.UrlConfiguration.ExternalLinksUrl).Host, StringComparison.OrdinalIgnoreCase);
     }
 }

@@ -7,6 +7,8 @@ namespace TinyMessenger
     {
         TinyMessageSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction) where TMessage : class, ITinyMessage;
 
+        void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken);
+
         void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage;
     }
 }

@@ -12,6 +12,12 @@ namespace TinyMessenger
             return subscription.SubscriptionToken;
         }
 
+        public void Unsubscribe(TinyMessageSubscriptionToken subscriptionToken)
+        {
+            lock (_subscriptions)
+                _subscriptions.RemoveAll(s => s.SubscriptionToken == subscriptionToken);
+        }
+
         public void Publish<TMessage>(TMessage message) where TMessage : class, ITinyMessage
         {
             Subscription[] subscriptions;

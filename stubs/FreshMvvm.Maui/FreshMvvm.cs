@@ -28,6 +28,13 @@ namespace FreshMvvm.Maui
         {
         }
 
+        /// <summary>
+        /// Raised once the page model's page has been popped.
+        /// </summary>
+        public event EventHandler PageWasPopped;
+
+        internal void RaisePageWasPopped() => PageWasPopped?.Invoke(this, EventArgs.Empty);
+
         protected virtual void ViewIsAppearing(object sender, EventArgs e)
         {
         }
@@ -166,10 +173,13 @@ namespace FreshMvvm.Maui
         {
             var container = _page.Parent as NavigationPage;
             var modalPage = WindowNavigation.ModalStack.LastOrDefault(p => p == _page || (p == container && container.RootPage == _page));
+            var popped = modalPage != null || (container != null && container.RootPage != _page);
             if (modalPage != null)
                 await WindowNavigation.PopModalAsync(animate);
-            else if (container != null && container.RootPage != _page)
+            else if (popped)
                 await container.PopAsync(animate);
+            if (popped)
+                _pageModel.RaisePageWasPopped();
 
             if (data != null)
                 _pageModel.PreviousPageModel?.ReverseInit(data);
@@ -181,10 +191,12 @@ namespace FreshMvvm.Maui
         public static FreshBasePageModel GetModel(this Page page) => page?.BindingContext as FreshBasePageModel;
 
         /// <summary>
-        /// The app's page models take no notice of being popped, so there is nobody to tell.
+        /// Tells the page model of each page in the stack that its page was popped.
         /// </summary>
         public static void NotifyAllChildrenPopped(this NavigationPage navigationPage)
         {
+            foreach (var page in navigationPage.Navigation.NavigationStack)
+                page.GetModel()?.RaisePageWasPopped();
         }
     }
 }

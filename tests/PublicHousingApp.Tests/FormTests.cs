@@ -320,6 +320,11 @@ public class FormTests
         await new FileService().DeleteModel<NotifyAwayModel>();
         var page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
         Set(((NotifyAwayModel)page.Form.Model).TemporaryAddress, "Saved address");
+        var lease = Path.Combine(Phone.DataFolder, "draft-lease.pdf");
+        File.WriteAllBytes(lease, new byte[1500]);
+        _phone.Answer("1", lease);
+        _phone.Tap(page.Form.Pages.SelectMany(p => p.Entries).OfType<AttachmentEntry>().Single().AddAttachmentCommand);
+        _phone.WaitFor(() => page.Form.Model.Attachments.Count == 1, "the attachment");
         _phone.Answer("1");
         _phone.Tap(page.CloseCommand);
         _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
@@ -327,6 +332,7 @@ public class FormTests
         page = Open<PublicHousingPageModel>("Services", "Tell us if you'll be away");
         var model = (NotifyAwayModel)page.Form.Model;
         Assert.Equal("Saved address", model.TemporaryAddress.Value);
+        Assert.Equal(("draft-lease.pdf", 1500L), _phone.OnMain(() => (model.Attachments.Single().Title, model.Attachments.Single().FileSize.Value)));
         // The restored form shows its answers in its entries.
         Assert.Contains(_phone.OnMain(() => Descendants(_phone.TopPage).OfType<PublicHousingApp.Controls.Controls.EditControls.MaterialEntry>().Select(e => e.Text).ToList()), t => t == "Saved address");
 
@@ -337,6 +343,12 @@ public class FormTests
         _phone.Answer("2");
         _phone.Tap(page.CloseCommand);
         _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+        Assert.Null(await new FileService().LoadModel<NotifyAwayModel>());
+
+        // A closed form no longer saves when the app sleeps.
+        _phone.Host.Resume();
+        _phone.Host.Sleep();
+        Thread.Sleep(300);
         Assert.Null(await new FileService().LoadModel<NotifyAwayModel>());
     }
 

@@ -157,6 +157,21 @@ public class HomeTests
     }
 
     [Fact]
+    public void SigningOutTheFirstOfTwoLoginsMakesTheOtherTheCurrentLogin()
+    {
+        var home = Home();
+        SignOutAll(home);
+        AddLogin(home);
+        var other = AddLogin(home, "400500600", new DateTime(1962, 11, 2));
+        _phone.OnMain(() => home.SelectedIndex = 0);
+
+        _phone.Tap(home.LogoutCommand);
+
+        _phone.WaitFor(() => home.RentalItems.Count == 1, "the login signed out");
+        Assert.Same(other, _phone.OnMain(() => App.CurrentDetails));
+    }
+
+    [Fact]
     public void BarcodePanelsShowTheSelectedLoginsBarcodes()
     {
         var home = Home();

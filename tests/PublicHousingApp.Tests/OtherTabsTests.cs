@@ -91,14 +91,18 @@ public class OtherTabsTests
 
         var outside = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, "https://www.example.com/page");
         var inside = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, "https://www.housing.qld.gov.au/page");
+        var own = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, UrlConfiguration.ExternalLinksUrl);
         mark = _phone.Output.Length;
         _phone.OnMain(() => ((IWebViewController)web).SendNavigating(outside));
         _phone.OnMain(() => ((IWebViewController)web).SendNavigating(inside));
+        _phone.OnMain(() => ((IWebViewController)web).SendNavigating(own));
 
         Assert.True(outside.Cancel);
         Assert.False(inside.Cancel);
+        Assert.False(own.Cancel);
         Assert.Contains("[Open] https://www.example.com/page", _phone.Output.Since(mark));
         Assert.DoesNotContain("gov.au/page", _phone.Output.Since(mark));
+        Assert.DoesNotContain(UrlConfiguration.ExternalLinksUrl, _phone.Output.Since(mark));
     }
 
     [Fact]

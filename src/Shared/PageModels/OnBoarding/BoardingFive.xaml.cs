@@ -16,14 +16,14 @@ public partial class BoardingFive : ContentPage
             App.SetMainPage();
         });
 
-        // Assigning the command here replaces the XAML binding; the page sets no BindingContext,
-        // so without this line the request button would do nothing.
         btnSkip.Command = new Command(() =>
         {
             analytics.TrackEvent("Onboarding", "CloseEarly", "");
             App.SetMainPage();
         });
 
+        // Assigning the command here replaces the XAML binding; the page sets no BindingContext,
+        // so without this line the request button would do nothing.
         btnReqMaint.Command = RequestMaintenanceCommand;
     }
 
