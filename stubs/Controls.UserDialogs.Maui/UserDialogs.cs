@@ -107,7 +107,7 @@ namespace Controls.UserDialogs.Maui
 
         public IDisposable Alert(string message, string title = null, string okText = null)
         {
-            Write(string.IsNullOrEmpty(title) ? $"[Alert] {message}" : $"[Alert] {title}: {message}");
+            Write($"[Alert] {Heading(title, message)}");
             return null;
         }
 
@@ -129,8 +129,7 @@ namespace Controls.UserDialogs.Maui
                 var options = config.Options.ToList();
                 if (config.Destructive != null)
                     options.Add(config.Destructive);
-                var title = string.IsNullOrEmpty(config.Title) || string.IsNullOrEmpty(config.Message) ? config.Title ?? config.Message : $"{config.Title}: {config.Message}";
-                var chosen = Choose(title, options.Select(o => o.Text).ToArray());
+                var chosen = Choose(Heading(config.Title, config.Message), options.Select(o => o.Text).ToArray());
                 // As on a phone, the chosen option runs on the main thread.
                 if (chosen >= 0 && options[chosen].Action != null)
                     MainThread.BeginInvokeOnMainThread(options[chosen].Action);
@@ -156,13 +155,19 @@ namespace Controls.UserDialogs.Maui
         {
             lock (ConsoleLock)
             {
-                Console.WriteLine(string.IsNullOrEmpty(title) ? $"[Confirm] {message}" : $"[Confirm] {title}: {message}");
+                Console.WriteLine($"[Confirm] {Heading(title, message)}");
                 Console.WriteLine($"  1) {okText}");
                 Console.WriteLine($"  2) {cancelText}");
                 var answer = Console.In.ReadLine()?.Trim();
                 return answer == "1" || string.Equals(answer, okText, StringComparison.OrdinalIgnoreCase);
             }
         }
+
+        /// <summary>
+        /// "Title: message", or whichever of the two is given.
+        /// </summary>
+        static string Heading(string title, string message) =>
+            string.IsNullOrEmpty(title) ? message : string.IsNullOrEmpty(message) ? title : $"{title}: {message}";
 
         static int Choose(string title, string[] options)
         {
