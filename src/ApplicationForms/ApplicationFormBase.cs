@@ -179,12 +179,13 @@ namespace PublicHousingApp.ApplicationForms
             {
 
                 dataArray = new byte[t.Length];
-                t.Read(dataArray, 0, dataArray.Length);
+                t.ReadExactly(dataArray, 0, dataArray.Length);
             }
 
             if (dataArray.Length > 10 * megaByte)
             {
                 await dialogs.AlertAsync($"Size of attachment must be less than 10 MB\nThis file is {(dataArray.Length / (float)megaByte):F1}MB.");
+                return;
             }
 
             analytics.TrackEvent("ChooseDocument", "PhotoChosen");

@@ -114,7 +114,8 @@ namespace PublicHousingApp.ApplicationForms
                         From = model.FromDate.Value?.ToString("yyyy-MM-dd"),
                         To = model.ToDate.Value?.ToString("yyyy-MM-dd"),
                         ReasonId = model.Reason.Value.Id,
-                        PhoneNumberDuringAbsence = model.TemporaryTenant.MainContactNumber.Value,
+                        // The one number field takes the mobile number when no phone number is given.
+                        PhoneNumberDuringAbsence = string.IsNullOrWhiteSpace(model.TemporaryTenant.MainContactNumber.Value) ? model.TemporaryTenant.AlternativeContactNumber.Value : model.TemporaryTenant.MainContactNumber.Value,
                         EmailDuringAbsence = model.TemporaryTenant.Email.Value,
                     };
 

@@ -22,10 +22,8 @@ namespace PublicHousingApp.Classes
 
         public ValidatableHouseholdMemberRemove()
         {
-            DateMoveOut = new ValidatableObject<DateTime?>();
-
-            // Subscribed after the initial assignment, so the object created above gets no rule;
-            // only objects assigned later get DateRequiredRule.
+            // Subscribed before the initial assignment below, so that object and every object
+            // assigned later get DateRequiredRule.
             this.PropertyChanged += (sender, args) =>
             {
                 if (args.PropertyName == nameof(DateMoveOut))
@@ -35,6 +33,7 @@ namespace PublicHousingApp.Classes
                     DateMoveOut!.Validations.Add(new DateRequiredRule());
                 }
             };
+            DateMoveOut = new ValidatableObject<DateTime?>();
         }
     }
 }

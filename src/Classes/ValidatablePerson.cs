@@ -424,6 +424,7 @@ namespace PublicHousingApp.Classes
 
 			// Errors is cleared first, so IsValid reflects only this run.
 			IsValid = !Errors.Any();
+			this.RaisePropertyChanged("FirstError");
 			return IsValid;
 		}
 	}

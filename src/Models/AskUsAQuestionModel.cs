@@ -151,6 +151,10 @@ namespace PublicHousingApp.Models
 						Enquiry.Validations.Add(new IsNotNullOrEmptyRule { ValidationMessage = "Please enter enquiry." });
 						break;
 					case nameof(AllHouseholdMembers):
+						// Reached again on every collection change, because the handler below
+						// raises this name; the count check attaches the rule and handler once.
+						if (AllHouseholdMembers.Validations.Count > 0)
+							break;
 						// An empty member list fails validation, so at least one household member
 						// is required.
 						AllHouseholdMembers.Validations.Add(new IsNotEmplyListRule<ValidatableHouseholdMemberAdd> { ValidationMessage = "Please add at least one household member" });

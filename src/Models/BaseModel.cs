@@ -16,6 +16,7 @@ namespace PublicHousingApp.Models
     public class BaseModel : INotifyPropertyChanged
     {
         ObservableCollection<ValidatableFile> _Attachments;
+        ObservableCollection<ValidatableFile> _watchedAttachments;
         private ValidatableObject<bool> _iagree;
 
         /// <summary>
@@ -71,6 +72,11 @@ namespace PublicHousingApp.Models
                         break;
 
                     case nameof(Attachments):
+                        // Reached again on every change of the collection, because its handler
+                        // below raises this name; each collection is set up once.
+                        if (ReferenceEquals(_watchedAttachments, Attachments))
+                            break;
+                        _watchedAttachments = Attachments;
                         Attachments.CollectionChanged += (a, b) =>
                         {
                             RaisePropertyChanged(nameof(Attachments));

@@ -324,8 +324,8 @@ namespace PublicHousingApp.Models
                 if (Equals(errors, value)) return;
                 errors = value;
                 // FirstError is derived from Errors and is raised with it, so bound labels refresh
-                // when the collection is swapped. Changes inside the same collection do not raise
-                // FirstError.
+                // when the collection is swapped. Validate raises it for changes inside the same
+                // collection.
                 RaisePropertyChanged(nameof(FirstError));
                 RaisePropertyChanged(nameof(Errors));
             }
@@ -386,6 +386,7 @@ namespace PublicHousingApp.Models
             }
 
             IsValid = !Errors.Any();
+            RaisePropertyChanged(nameof(FirstError));
             return IsValid;
         }
     }

@@ -50,6 +50,9 @@ namespace PublicHousingApp.Utilities
             using (var ms = new MemoryStream())
             {
                 scaledImage.Compress(Bitmap.CompressFormat.Jpeg, 100, ms);
+                // Frees both bitmaps' native pixels, which the GC alone releases late.
+                scaledImage.Recycle();
+                originalImage.Recycle();
                 return ms.ToArray();
             }
         }

@@ -21,17 +21,15 @@ namespace PublicHousingApp.Utilities
         public static object ConvertFromValidatable( object from, object to) 
         { 
             // Copies every public property of the source that has a same-named property on the
-            // target. Both arguments must be non-null here, unlike ConvertToValidatable, which
-            // accepts a null source.
-            foreach (var propertyInfo in from.GetType().GetProperties())
+            // target. As in ConvertToValidatable, a null source leaves the target untouched.
+            foreach (var propertyInfo in from?.GetType().GetProperties() ?? new PropertyInfo[0])
             { 
                 var property = to.GetType().GetProperty(propertyInfo.Name);
                 if(property != null) 
                 { 
-                    // This branch is taken only when the source property is declared as IValidity
-                    // itself or a base of it. That value is unwrapped through its "Value"
-                    // property, and a null wrapper throws.
-                    if( propertyInfo.PropertyType.IsAssignableFrom(typeof(IValidity)))
+                    // A source property of a validatable type (one that implements IValidity) is
+                    // unwrapped through its "Value" property, and a null wrapper throws.
+                    if( typeof(IValidity).IsAssignableFrom(propertyInfo.PropertyType))
                         property.SetValue(to, propertyInfo.PropertyType.GetProperty("Value").GetValue((IValidity)propertyInfo.GetValue(from)));
                     // same type or not but not ValidatableProperty
                     else if (property.PropertyType == propertyInfo.PropertyType)
@@ -43,8 +41,8 @@ namespace PublicHousingApp.Utilities
                     else
                     {
                         // For any other type pair the target type needs a parameterless
-                        // constructor. The value is converted recursively, and a null source value
-                        // throws in the recursive call.
+                        // constructor. The value is converted recursively; a null source value
+                        // gives a default-constructed target object.
                         property.SetValue(to, ConvertFromValidatable(propertyInfo.GetValue(from), Activator.CreateInstance(property.PropertyType)));
                     }
                 } 
@@ -86,11 +84,11 @@ namespace PublicHousingApp.Utilities
                 {
                     
                     // We Want to assign a validatable property from perhaps a primitive
-                    if (property.PropertyType.IsAssignableFrom(typeof(IValidity)))
+                    if (typeof(IValidity).IsAssignableFrom(property.PropertyType))
                     {
-                        // The new wrapper is built from the source property's type, not the
-                        // target's, and must expose a settable "Value".
-                        var newThing = Activator.CreateInstance(propertyInfo.PropertyType);
+                        // The new wrapper is built from the target property's type and must expose
+                        // a settable "Value".
+                        var newThing = Activator.CreateInstance(property.PropertyType);
                         newThing.GetType().GetProperty("Value").SetValue(newThing, propertyInfo.GetValue(from));
                         property.SetValue(to, newThing);
                     }
@@ -108,14 +106,23 @@ namespace PublicHousingApp.Utilities
                         // Items are appended to any list the target already holds, so converting
                         // twice into the same target duplicates its entries.
                         var fromList = ((IList)propertyInfo.GetValue(from));
+                        // An array is filled through a list of its element type, as arrays can't grow.
+                        var elementType = property.PropertyType.GetElementType() ?? property.PropertyType.GetGenericArguments()[0];
                         // make sure the resulting list exists.
-                        var toList = (IList)property.GetValue(to) ?? (IList)Activator.CreateInstance(property.PropertyType);
+                        var toList = (property.PropertyType.IsArray ? null : (IList)property.GetValue(to)) ?? (IList)Activator.CreateInstance(property.PropertyType.IsArray ? typeof(List<>).MakeGenericType(elementType) : property.PropertyType);
                         // for each element in the fromList
                         if (fromList != null) foreach (var fromListItem in fromList)
                         {
                             // This aint pretty.
-                            toList.Add( ConvertToValidatable( fromListItem, Activator.CreateInstance( property.PropertyType.GetElementType ()) ) );
+                            toList.Add( ConvertToValidatable( fromListItem, Activator.CreateInstance( elementType ) ) );
                         };
+                        if (property.PropertyType.IsArray)
+                        {
+                            var array = Array.CreateInstance(elementType, toList.Count);
+                            toList.CopyTo(array, 0);
+                            toList = array;
+                        }
+                        property.SetValue(to, toList);
                     }
                     // other cases, attempt to convert it.
                     else

@@ -78,6 +78,62 @@ public class CoreRulesTests
         Assert.True(origin.Validate());
         Assert.NotNull(model.AllHouseholdMembers.Value[0].DeleteCommand);
         Assert.True(model.AllHouseholdMembers.IsValid);
+
+        // The list's rule is set up once, however often its members change.
+        var question = new AskUsAQuestionModel(null);
+        question.HandleReverseInit(subForm);
+        question.HandleReverseInit(new AddHouseholdMemberAddMemberModel());
+        question.AllHouseholdMembers.Value.Clear();
+        Assert.Equal(new[] { "Please add at least one household member" }, question.AllHouseholdMembers.Errors);
+    }
+
+    [Fact]
+    public void FormPagesCanBeRemovedAndCleared()
+    {
+        var form = new PublicHousingApp.Shared.Classes.ApplicationForms.ApplicationForm(new NotifyAwayModel()) { Pages = new() };
+        var page = new PublicHousingApp.Shared.Classes.ApplicationForms.ApplicationPage();
+        form.Pages.Add(page);
+        form.Pages.Remove(page);
+        form.Pages.Add(page);
+        form.Pages.Clear();
+        Assert.Empty(form.Pages);
+    }
+
+    public class PlainMember
+    {
+        public string Name { get; set; }
+        public PlainMember Partner { get; set; }
+        public List<PlainMember> Children { get; set; }
+        public PlainMember[] Others { get; set; }
+    }
+
+    public class PlainName
+    {
+        public string Name { get; set; }
+        public PlainName Partner { get; set; }
+    }
+
+    public class CheckedMember
+    {
+        public PublicHousingApp.Validation.ValidatableObject<string> Name { get; set; }
+        public CheckedMember Partner { get; set; }
+        public System.Collections.ObjectModel.ObservableCollection<CheckedMember> Children { get; set; }
+        public CheckedMember[] Others { get; set; }
+    }
+
+    [Fact]
+    public void PlainModelsConvertToValidatablesAndBack()
+    {
+        var plain = new PlainMember { Name = "Jo", Children = new() { new PlainMember { Name = "Alex" } }, Others = new[] { new PlainMember { Name = "Sam" } } };
+        var converted = PublicHousingApp.Utilities.ValidationExtensions.ConvertToValidatable<CheckedMember>(plain);
+        Assert.Equal("Jo", converted.Name.Value);
+        Assert.Equal("Alex", Assert.Single(converted.Children).Name.Value);
+        Assert.Equal("Sam", Assert.Single(converted.Others).Name.Value);
+
+        converted.Partner = null;
+        var back = PublicHousingApp.Utilities.ValidationExtensions.ConvertFromValidatable<PlainName>(converted);
+        Assert.Equal("Jo", back.Name);
+        Assert.Null(back.Partner.Name);
     }
 
     [Fact]

@@ -159,6 +159,12 @@ public class FormTests
     static IEnumerable<Element> Descendants(Element element) =>
         element.LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
+    /// <summary>
+    /// What the form's message label for the validatable shows.
+    /// </summary>
+    string Message(object validatable) => _phone.OnMain(() => Descendants(_phone.TopPage).OfType<Label>()
+        .Single(l => l is not PublicHousingApp.Controls.faLabel && l.BindingContext is ValidationLabel label && label.Validatable == validatable).Text);
+
     void FillContact(BaseModel model, ValidatablePerson tenant, PublicHousingApp.Validation.ValidatableObject<PickerItem> howToContact)
     {
         FillTenant(tenant);
@@ -191,6 +197,7 @@ public class FormTests
         mark = _phone.Output.Length;
         _phone.Tap(subPage.CommitCommand);
         _phone.WaitForOutput(mark, "[Alert] There are validation errors. Please fix them before closing.");
+        Assert.Equal("Please choose a date.", _phone.OnMain(() => subModel.Tenant.DateMoveOut.FirstError));
         Set(subModel.Tenant.FirstName, "Sam");
         Set(subModel.Tenant.LastName, "Citizen");
         Set(subModel.Tenant.DOB, new DateTime(1999, 9, 9));
@@ -227,6 +234,7 @@ public class FormTests
         _phone.Tap(page.CommitCommand);
         _phone.WaitForOutput(mark, "There is a problem on page 3 - Contact Details.");
         Assert.Equal("Please choose at least one item to update", model.FirstError);
+        Assert.Equal("Please choose at least one item to update", Message(model));
 
         // The chosen detail becomes required.
         Set(model.IsUpdateEmailAddress, true);
@@ -251,14 +259,20 @@ public class FormTests
 
         Set(model.FromDate, new DateTime(2027, 2, 10));
         Set(model.ToDate, new DateTime(2027, 2, 1));
-        Set(model.Reason, model.Reasons[2]);
         _phone.Tap(page.NextCommand);
         Assert.True(_phone.OnMain(() => page.Form.Pages[0].HasError));
+        // Every entry of the page shows its message, not only the first that fails.
         Assert.Equal("To date must be after the From date.", model.ToDate.FirstError);
+        Assert.Equal("Reason can't be blank.", model.Reason.FirstError);
         Set(model.ToDate, new DateTime(2027, 3, 1));
+        Set(model.Reason, model.Reasons[2]);
 
         Set(model.TemporaryAddress, "3 Beach Road, Noosa");
-        Set(model.TemporaryTenant.MainContactNumber, "0412 345 678");
+        // Clearing the one number given shows the message at once; the mobile alone will do.
+        Set(model.TemporaryTenant.AlternativeContactNumber, "0412");
+        Set(model.TemporaryTenant.AlternativeContactNumber, "");
+        Assert.Equal("Please enter at least one phone number", Message(model.TemporaryTenant));
+        Set(model.TemporaryTenant.AlternativeContactNumber, "0412 345 678");
         Set(model.ContactPersonName, "Pat Citizen");
         Set(model.ContactPersonDOB, new DateTime(1970, 1, 1));
         Set(model.ContactPersonAddress, "5 Queen Street");
@@ -273,6 +287,7 @@ public class FormTests
 
         var sent = File.ReadAllText(Path.Combine(_phone.SubmissionsFolder, reference, "Absence.json"));
         Assert.Contains("\"From\":\"2027-02-10\",\"To\":\"2027-03-01\",\"ReasonId\":4", sent);
+        Assert.Contains("\"PhoneNumberDuringAbsence\":\"0412 345 678\"", sent);
     }
 
     [Fact]
@@ -381,8 +396,17 @@ public class FormTests
         var mark = _phone.Output.Length;
         _phone.Answer("1", File("big.pdf", 11 * 1048576));
         _phone.Tap(add);
-        _phone.WaitForOutput(mark, "Total size of all attachments must be less than 10 MB\nThis file is 11.0MB and the total (including this file) is 11.0MB.");
+        _phone.WaitForOutput(mark, "[Alert] Size of attachment must be less than 10 MB\nThis file is 11.0MB.");
+        _phone.Answer("1", File("full.pdf", 10 * 1048576));
+        _phone.Tap(add);
+        _phone.WaitForOutput(mark, "Total size of all attachments must be less than 10 MB\nThis file is 10.0MB and the total (including this file) is 10.0MB.");
+        // A file too big alone gets its own message only.
+        Assert.DoesNotContain("11.0MB and the total", _phone.Output.Since(mark));
         Assert.Equal(3, _phone.OnMain(() => model.Attachments.Count));
+
+        // The list tells of each change once, however many files came before.
+        var told = 0;
+        _phone.OnMain(() => model.PropertyChanged += (sender, args) => told += args.PropertyName == nameof(model.Attachments) ? 1 : 0);
 
         _phone.Answer("2");
         _phone.Tap(model.Attachments[0].DeleteCommand);
@@ -390,6 +414,7 @@ public class FormTests
         _phone.Answer("1");
         _phone.Tap(model.Attachments[0].DeleteCommand);
         _phone.WaitFor(() => model.Attachments.Count == 2, "the attachment deleted");
+        Assert.Equal(1, told);
 
         _phone.Answer("2");
         _phone.Tap(page.CloseCommand);

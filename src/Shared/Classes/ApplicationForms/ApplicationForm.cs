@@ -57,7 +57,8 @@ namespace PublicHousingApp.Shared.Classes.ApplicationForms
                 {
                     Pages.CollectionChanged += (s, a) =>
                     {
-                        foreach (var item in a.NewItems)
+                        // NewItems is null when pages are removed or cleared.
+                        foreach (var item in a.NewItems ?? Array.Empty<object>())
                         {
                             foreach (var i in ((ApplicationPage) item).Entries)
                             {

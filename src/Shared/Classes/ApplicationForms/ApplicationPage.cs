@@ -32,9 +32,8 @@ namespace PublicHousingApp.Shared.Classes.ApplicationForms
 
         public bool Validate()
         {
-            // All stops at the first failing entry, so later entries are not validated in this
-            // call.
-            IsValid = Entries.All(e => e.Validatable == null || !e.IsVisible || e.Validatable.Validate());
+            // Count validates every visible entry, so each failing entry shows its message.
+            IsValid = Entries.Count(e => e.Validatable != null && e.IsVisible && !e.Validatable.Validate()) == 0;
             return IsValid;
         }
 
