@@ -35,18 +35,24 @@ public partial class AttachmentEditor
 
     private void ItemsSourceChanged(BindableObject bindable, ObservableCollection<ValidatableFile> oldValue, ObservableCollection<ValidatableFile> newValue)
     {
+        // The handler moves from the replaced collection to the new one, so only the bound
+        // collection updates HasAttachment.
+        if (oldValue != null)
+        {
+            oldValue.CollectionChanged -= ItemsChanged;
+        }
         if (newValue != null)
         {
-            // The handler captures this collection and is never removed, so a replaced collection
-            // keeps updating HasAttachment until it is garbage collected.
-            newValue.CollectionChanged += (sender, args) =>
-            {
-                HasAttachment = newValue.Count > 0;
-            };
+            newValue.CollectionChanged += ItemsChanged;
         }
         // Runs on every swap so the flag matches the new collection at once; a null collection
         // yields false, which shows the "No attachments found" label.
         HasAttachment = newValue?.Count > 0;
+    }
+
+    private void ItemsChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args)
+    {
+        HasAttachment = ItemsSource?.Count > 0;
     }
 
     private bool _hasAttachment;

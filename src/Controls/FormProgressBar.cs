@@ -23,14 +23,16 @@ namespace PublicHousingApp.Controls
         }
 
         /// <summary>
-        /// Every change of form clears and rebuilds the strip, then subscribes to the new form's
-        /// page collection so that adding or removing pages rebuilds it again.
+        /// Every change of form clears and rebuilds the strip, then moves its subscription from the
+        /// old form's page collection to the new one's, so that adding or removing pages rebuilds
+        /// it again.
         /// </summary>
         public static readonly BindableProperty ApplicationFormProperty = BindableProperty.Create("ApplicationForm", typeof (ApplicationForm), typeof (FormProgressBar), null, BindingMode.TwoWay,
             propertyChanged: (bindable, value, newValue) =>
             {
                 if (bindable is FormProgressBar self)
                 {
+                    if (value is ApplicationForm oldForm) oldForm.Pages.CollectionChanged -= self.PagesChanged;
                     try
                     {
                         self.Rebuild();
@@ -40,7 +42,7 @@ namespace PublicHousingApp.Controls
                         ex.ToString();
                     }
 
-					if (self.ApplicationForm != null) self.ApplicationForm.Pages.CollectionChanged += (sender, args) => { self.Rebuild(); };
+					if (self.ApplicationForm != null) self.ApplicationForm.Pages.CollectionChanged += self.PagesChanged;
 				}
             });
         public ApplicationForm ApplicationForm
@@ -54,12 +56,22 @@ namespace PublicHousingApp.Controls
                 OnPropertyChanged();
             }
         }
+        void PagesChanged (object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs args) => Rebuild();
+
+        /// <summary>
+        /// Takes the last build's handlers off the form and its pages, so only the cells shown now
+        /// follow them.
+        /// </summary>
+        readonly List<Action> _unsubscribe = new List<Action>();
+
         /// <summary>
         /// Removes all cells and columns, then recreates one cell per page. With a null form the
         /// strip stays empty.
         /// </summary>
         protected void Rebuild ()
         {
+            _unsubscribe.ForEach(unsubscribe => unsubscribe());
+            _unsubscribe.Clear();
             Children.Clear();
             ColumnDefinitions.Clear();
             if (ApplicationForm == null) return;
@@ -154,7 +166,7 @@ namespace PublicHousingApp.Controls
                 Grid.SetColumn(cross, i);
                 Grid.SetRow(cross, 1);
                 Grid.SetRowSpan(cross, 2);
-                page.PropertyChanged +=async  (sender, args) =>
+                System.ComponentModel.PropertyChangedEventHandler pageChanged = (sender, args) =>
                 {
                     ApplicationPage p = sender as ApplicationPage;
                     // Only HasError changes refresh the cell.
@@ -163,6 +175,8 @@ namespace PublicHousingApp.Controls
                         FixPage(p, label, background, tick, cross);
                     }
                 };
+                page.PropertyChanged += pageChanged;
+                _unsubscribe.Add(() => page.PropertyChanged -= pageChanged);
                 // Steps over the separator column to reach the next page column.
                 i += 2; // blank space cells
             }
@@ -182,7 +196,8 @@ namespace PublicHousingApp.Controls
                 Grid.SetColumn(currentIndicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
                 Grid.SetRow(currentIndicator,2);
             }
-            ApplicationForm.PropertyChanged += (sender, args) =>
+            var form = ApplicationForm;
+            System.ComponentModel.PropertyChangedEventHandler formChanged = (sender, args) =>
             {
                 if (args.PropertyName == "SelectedPageIndex")
                 {
@@ -200,9 +215,13 @@ namespace PublicHousingApp.Controls
                         Children.Add(nextindicator);
                         Grid.SetColumn(nextindicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
                         Grid.SetRow(nextindicator, 2);
+                        // The next change removes this underline.
+                        currentIndicator = nextindicator;
                     }
                 }
             };
+            form.PropertyChanged += formChanged;
+            _unsubscribe.Add(() => form.PropertyChanged -= formChanged);
         }
 
         void FixPage (ApplicationPage p, Label label, Button background, faLabel tick, faLabel cross)

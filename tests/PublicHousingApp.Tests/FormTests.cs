@@ -85,6 +85,9 @@ public class FormTests
         _phone.Tap(page.CommitCommand);
         _phone.WaitForOutput(mark, "[Alert] Validation Error: There is a problem on page 2 - Address.");
         Assert.Equal(1, _phone.OnMain(() => page.SelectedPageIndex));
+        // The progress strip underlines the page shown, and no page it showed before.
+        Assert.Equal(new[] { 2 }, _phone.OnMain(() => Descendants(_phone.TopPage).OfType<PublicHousingApp.Controls.FormProgressBar>().Single()
+            .Children.OfType<Border>().Select(b => Grid.GetColumn((BindableObject)b)).ToArray()));
 
         FillAddress(model.PropertyAddress);
         Set(model.IsPostalAddressSameAsPropertyAddress, true);
@@ -419,5 +422,35 @@ public class FormTests
         _phone.Answer("2");
         _phone.Tap(page.CloseCommand);
         _phone.WaitFor(() => _phone.TopPage is PublicHousingPage, "the menu");
+    }
+
+    [Fact]
+    public void EditControlsShowOnlyTheValidatableBoundNowAndADateWithoutOne()
+    {
+        _phone.OnMain(() =>
+        {
+            var first = new PublicHousingApp.Validation.ValidatableObject<string>();
+            var firstDate = new PublicHousingApp.Validation.ValidatableObject<DateTime?>();
+            var firstSwitch = new PublicHousingApp.Validation.ValidatableObject<bool>();
+            var entry = new PublicHousingApp.Controls.Controls.EditControls.MaterialEntry { ValidatableObject = first };
+            var editor = new PublicHousingApp.Controls.Controls.EditControls.MaterialEditor { ValidatableObject = first };
+            var date = new PublicHousingApp.Controls.Controls.EditControls.MaterialDatePicker { ValidatableObject = firstDate };
+            var toggle = new PublicHousingApp.Controls.Controls.EditControls.SwitchView { ValidatableObject = firstSwitch };
+            entry.ValidatableObject = new();
+            editor.ValidatableObject = new();
+            date.ValidatableObject = new();
+            toggle.ValidatableObject = new();
+
+            first.Value = "old";
+            firstDate.Value = new DateTime(2027, 1, 1);
+            firstSwitch.Value = true;
+            Assert.Null(entry.ValidatableObject.Value);
+            Assert.Null(editor.ValidatableObject.Value);
+            Assert.Null(date.Date);
+            Assert.False(Descendants(toggle).OfType<Switch>().Single().IsToggled);
+
+            var plain = new PublicHousingApp.Controls.Controls.EditControls.MaterialDatePicker { Date = new DateTime(2027, 1, 1) };
+            Assert.Equal(1, plain.FindByName<DatePicker>("EntryField").Opacity);
+        });
     }
 }

@@ -45,7 +45,7 @@ namespace PublicHousingApp.Controls.Controls
         {
             // The tab list keeps the bare page, not the container, so the page model lookup below
             // works on it.
-            var page = FreshPageModelResolver.ResolvePageModel<T>();
+            var page = FreshPageModelResolver.ResolvePageModel<T>(data);
             _tabs.Add(page);
 
             var navContainer = new FreshNavigationContainer(page);
@@ -97,13 +97,13 @@ namespace PublicHousingApp.Controls.Controls
             {
                 // Non-modal pushes go onto the selected tab's own stack, so other tabs keep their
                 // history.
-                return CurrentPage.Navigation.PushAsync(page);
+                return CurrentPage.Navigation.PushAsync(page, animate);
             }
             else
             {
                 // Modal pages get their own container so they can push further pages inside the
                 // modal.
-                return CurrentPage.Navigation.PushModalAsync(CreateContainerPageSafe(page));
+                return CurrentPage.Navigation.PushModalAsync(CreateContainerPageSafe(page), animate);
             }
         }
 
@@ -164,9 +164,8 @@ namespace PublicHousingApp.Controls.Controls
                 }
             }
 
-            // Returns a null Task, not a completed one, when no tab matches or the stack is empty,
-            // so awaiting it throws.
-            return null;
+            // Gives a null page model when no tab matches or the stack is empty.
+            return Task.FromResult<FreshBasePageModel>(null);
         }
     }
 }

@@ -30,7 +30,7 @@ public abstract class EditControlBase : ContentView
         typeof(EditControlBase), Colors.Gray, defaultBindingMode: BindingMode.OneWay,
         propertyChanged: (bindable, oldVal, newVal) => { ((EditControlBase)bindable).UpdateValidation(); });
 
-    public static BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColorProperty),
+    public static BindableProperty PlaceholderColorProperty = BindableProperty.Create(nameof(PlaceholderColor),
         typeof(Color), typeof(EditControlBase), Colors.Gray, defaultBindingMode: BindingMode.OneWay,
         propertyChanged: (bindable, oldVal, newVal) => { ((EditControlBase)bindable).UpdatePlaceholder(); });
 
@@ -78,6 +78,18 @@ public abstract class EditControlBase : ContentView
     }
 
     /// <summary>
+    /// The handler that shows the bound validatable in this control; it is taken off an object
+    /// that is replaced, so only the bound one updates the control.
+    /// </summary>
+    protected System.ComponentModel.PropertyChangedEventHandler ValidatableChanged;
+
+    protected void StopFollowing(object replaced)
+    {
+        if (replaced is IValidity validatable)
+            validatable.PropertyChanged -= ValidatableChanged;
+    }
+
+    /// <summary>
     /// Shows the validatable's value, first error and validity, now and whenever they change.
     /// </summary>
     protected void Follow(IValidity validatable, Action showValue)
@@ -85,7 +97,7 @@ public abstract class EditControlBase : ContentView
         showValue();
         Error = validatable.FirstError;
         IsValid = validatable.IsValid;
-        validatable.PropertyChanged += (sender, args) =>
+        validatable.PropertyChanged += ValidatableChanged = (sender, args) =>
         {
             if (args.PropertyName == "Value")
                 showValue();

@@ -290,11 +290,11 @@ public class MaterialAutoComplete : MaterialEntry
         foreach (var item in keyWords)
         {
             // Each space-separated word must appear, case-insensitively, in the item text; "main
-            // st" matches "Main Street" but not "Main Road". With DisplayPropertyName set, every
-            // item must have that property with a non-null value.
+            // st" matches "Main Street" but not "Main Road". With DisplayPropertyName set, an item
+            // with no value for that property matches nothing.
             results = string.IsNullOrEmpty(DisplayPropertyName) ?
                 results.Where(x => x.ToString().ToLower().Contains(item)).ToList() :
-                results.Where(x => x.GetType().GetRuntimeProperty(DisplayPropertyName).GetValue(x).ToString().ToLower().Contains(item)).ToList();
+                results.Where(x => x.GetType().GetRuntimeProperty(DisplayPropertyName).GetValue(x)?.ToString().ToLower().Contains(item) == true).ToList();
         }
         // At most ten matches are returned, whatever MaximumVisibleSuggestionItems holds.
         return results.Take(10).ToList();

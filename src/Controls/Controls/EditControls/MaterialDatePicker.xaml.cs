@@ -12,14 +12,15 @@ public partial class MaterialDatePicker : EditControlBase
     /// <summary>
     /// Changing the bound object clears any bindings on Error and IsValid, then copies Value,
     /// FirstError and IsValid once and follows later changes. A null object leaves the control's
-    /// current Date, Error and IsValid untouched. The handler stays attached to an object even
-    /// after it is replaced.
+    /// current Date, Error and IsValid untouched. The handler is taken off an object once it is
+    /// replaced.
     /// </summary>
     public static BindableProperty ValidatableObjectProperty =
         BindableProperty.Create(nameof(ValidatableObject), typeof(ValidatableObject<DateTime?>), typeof(MaterialDatePicker), default(ValidatableObject<DateTime?>), BindingMode.OneWay, null,
         (bindable, value, newValue) =>
         {
             var matEntry = bindable as MaterialDatePicker;
+            matEntry?.StopFollowing(value);
             matEntry?.RemoveBinding(ErrorProperty);
             matEntry?.RemoveBinding(IsValidProperty);
             var val = newValue as ValidatableObject<DateTime?>;
@@ -30,7 +31,7 @@ public partial class MaterialDatePicker : EditControlBase
             matEntry.IsValid = val.IsValid;
             // Only these three property names are forwarded; other change notifications from the
             // object are ignored.
-            val.PropertyChanged += (sender, args) =>
+            val.PropertyChanged += matEntry.ValidatableChanged = (sender, args) =>
             {
                 if (args.PropertyName == nameof(val.Value))
                 {
@@ -114,7 +115,7 @@ public partial class MaterialDatePicker : EditControlBase
     /// Property type: <see cref="Color"/>
     /// </summary>
     public static BindableProperty TextColorProperty =
-        BindableProperty.Create("DefaultColor", typeof(Color), typeof(MaterialDatePicker), Colors.Black, BindingMode.TwoWay, null,
+        BindableProperty.Create(nameof(TextColor), typeof(Color), typeof(MaterialDatePicker), Colors.Black, BindingMode.TwoWay, null,
         (bindable, oldVal, newVal) => {
             ((MaterialDatePicker)bindable).EntryField.TextColor = (Color)newVal;
         });
@@ -260,9 +261,9 @@ public partial class MaterialDatePicker : EditControlBase
         double scale;
         bool animate = false;
 
-        // The label floats when the field has focus or the validated value holds a date. With no
-        // ValidatableObject it floats only on focus, even if Date is set.
-        if (EntryField.IsFocused || ValidatableObject?.Value != null)
+        // The label floats when the field has focus or holds a date, with or without a
+        // ValidatableObject.
+        if (EntryField.IsFocused || Date != null)
         {
             EntryField.Opacity = 1.0;
             // The floated label moves 10 left and 21 up (-25 + 4) from the stored point; from (0,

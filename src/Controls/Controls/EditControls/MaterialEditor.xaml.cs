@@ -13,6 +13,7 @@ public partial class MaterialEditor : EditControlBase
 							 {
 								 var matEntry = (MaterialEditor)bindable;
 								 var validatableObject = (ValidatableObject<string>)newValue;
+								 matEntry?.StopFollowing(value);
 								 if (matEntry != null && validatableObject != null)
 								 {
 									 // Copy the current state first, because the handler below
@@ -21,10 +22,10 @@ public partial class MaterialEditor : EditControlBase
 									 matEntry.Error = validatableObject.FirstError;
 									 matEntry.IsValid = validatableObject.IsValid;
 
-									 // Each assigned object gets its own handler, which keeps
-									 // pushing its Value, FirstError and IsValid into this
-									 // control.
-									 validatableObject.PropertyChanged += (sender, args) =>
+									 // The bound object's handler pushes its Value, FirstError
+									 // and IsValid into this control until the object is
+									 // replaced.
+									 validatableObject.PropertyChanged += matEntry.ValidatableChanged = (sender, args) =>
 									 {
 										 if (args.PropertyName == nameof(validatableObject.Value))
 										 {
@@ -59,8 +60,8 @@ public partial class MaterialEditor : EditControlBase
 	/// keyboard.
 	/// </summary>
 	public static BindableProperty KeyboardProperty = BindableProperty.Create("Keyboard", typeof(Keyboard), typeof(MaterialEditor), Keyboard.Text, propertyChanged: (bindable, oldVal, newVal) => ((MaterialEditor)bindable).EntryField.Keyboard = (Keyboard)newVal == Keyboard.Default ? Keyboard.Text : (Keyboard)newVal, defaultBindingMode: BindingMode.OneWay);
-	public static BindableProperty TextBackgroundColorProperty = BindableProperty.Create("TextBackgroundColorProperty", typeof(Color), typeof(MaterialEditor), Colors.Transparent, propertyChanged: (bindable, oldVal, newVal) => ((MaterialEditor)bindable).EntryField.BackgroundColor = (Color)newVal, defaultBindingMode: BindingMode.OneWay);
-	public static BindableProperty TextColorProperty = BindableProperty.Create("DefaultColor", typeof(Color), typeof(MaterialEditor), Colors.Black, propertyChanged: (bindable, oldVal, newVal) => ((MaterialEditor)bindable).EntryField.TextColor = (Color)newVal, defaultBindingMode: BindingMode.OneWay);
+	public static BindableProperty TextBackgroundColorProperty = BindableProperty.Create("TextBackgroundColor", typeof(Color), typeof(MaterialEditor), Colors.Transparent, propertyChanged: (bindable, oldVal, newVal) => ((MaterialEditor)bindable).EntryField.BackgroundColor = (Color)newVal, defaultBindingMode: BindingMode.OneWay);
+	public static BindableProperty TextColorProperty = BindableProperty.Create("TextColor", typeof(Color), typeof(MaterialEditor), Colors.Black, propertyChanged: (bindable, oldVal, newVal) => ((MaterialEditor)bindable).EntryField.TextColor = (Color)newVal, defaultBindingMode: BindingMode.OneWay);
 	private readonly Point _labelLocation;
 	public event EventHandler<TextChangedEventArgs> TextChanged;
 

@@ -21,6 +21,7 @@ public partial class MaterialEntry : EditControlBase
         {
             var matEntry = (MaterialEntry)bindable;
             var validatable = (ValidatableObject<string>)newVal;
+            matEntry?.StopFollowing(oldVal);
             // Assigning null returns early, so Text, Error and IsValid keep the values from the
             // previous object.
             if (matEntry == null || validatable == null)
@@ -31,10 +32,10 @@ public partial class MaterialEntry : EditControlBase
             matEntry.Text = validatable.Value;
             matEntry.Error = validatable.FirstError;
             matEntry.IsValid = validatable.IsValid;
-            // This handler is attached to every object assigned here, so each one keeps updating
-            // this control after it is replaced. The Text setter returns early when the text
-            // already matches, which stops the Value-to-Text-to-Value round trip once both agree.
-            validatable.PropertyChanged += (sender, args) =>
+            // The handler is taken off an object once it is replaced, so only the bound object
+            // updates this control. The Text setter returns early when the text already matches,
+            // which stops the Value-to-Text-to-Value round trip once both agree.
+            validatable.PropertyChanged += matEntry.ValidatableChanged = (sender, args) =>
             {
                 if (args.PropertyName == "Value")
                 {
@@ -115,7 +116,7 @@ public partial class MaterialEntry : EditControlBase
     );
     public static BindableProperty TextColorProperty = BindableProperty.Create
     (
-        propertyName: "DefaultColor",
+        propertyName: nameof(TextColor),
         returnType: typeof(Color),
         declaringType: typeof(MaterialEntry),
         defaultValue: Colors.Black,

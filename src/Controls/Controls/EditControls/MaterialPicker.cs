@@ -13,6 +13,7 @@ public class MaterialPicker : EditControlBase
         propertyChanged: (bindable, oldVal, newVal) =>
         {
             var picker = (MaterialPicker)bindable;
+            picker.StopFollowing(oldVal);
             if (newVal is ValidatableObject<PickerItem> validatable)
                 picker.Follow(validatable, picker.ShowValue);
         });

@@ -12,6 +12,7 @@ public class SwitchView : EditControlBase
         propertyChanged: (bindable, oldVal, newVal) =>
         {
             var view = (SwitchView)bindable;
+            view.StopFollowing(oldVal);
             if (newVal is ValidatableObject<bool> validatable)
                 view.Follow(validatable, () => view._switch.IsToggled = validatable.Value);
         });
