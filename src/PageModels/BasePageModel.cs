@@ -84,10 +84,13 @@ namespace PublicHousingApp.PageModels
                     }
                     else
                     {
-                        // HideHud runs only if this page model showed the loading dialog.
-                        // LoadingScreen is never reset, so later hides run too.
+                        // HideHud runs only if this page model showed the loading dialog, once
+                        // for each time it showed it.
                         if (LoadingScreen)
+                        {
                             AcrCustom.GetAcrDialog().HideHud();
+                            LoadingScreen = false;
+                        }
                     }
                 }
             };

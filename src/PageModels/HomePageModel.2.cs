@@ -141,7 +141,14 @@ public partial class HomePageModel : BasePageModel
                 }
             }
 
-            Suburbs = await _fileService.LoadSuburbFile();
+            try
+            {
+                Suburbs = await _fileService.LoadSuburbFile();
+            }
+            catch (Exception e)
+            {
+                analytics.SetException(e);
+            }
 
             try
             {

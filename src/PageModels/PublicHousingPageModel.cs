@@ -63,6 +63,7 @@ namespace PublicHousingApp.PageModels
         private readonly IUserDialogs _dialogs;
         private readonly IWebService _webService;
         private ApplicationForm _currentForm;
+        private bool _isOpeningForm;
 
         public PublicHousingPageModel(IFileService fileService, IUserDialogs dialogs, IAnalyticsService analytics, IWebService webService) : base(analytics)
         {
@@ -99,9 +100,11 @@ namespace PublicHousingApp.PageModels
                   new Command(async () =>
                   {
                       // Ignores repeat taps while a form is already being created or shown, which
-                      // would otherwise open two forms.
-                      if (_currentForm != null)
+                      // would otherwise open two forms; the guard is taken before the form is
+                      // created.
+                      if (_currentForm != null || _isOpeningForm)
                           return;
+                      _isOpeningForm = true;
 
                       // The form is kept in a field so returned data can be routed to it in
                       // ReverseInit.
@@ -116,8 +119,9 @@ namespace PublicHousingApp.PageModels
                   "Remove household member",
                   new Command(async () =>
                   {
-                      if (_currentForm != null)
+                      if (_currentForm != null || _isOpeningForm)
                           return;
+                      _isOpeningForm = true;
 
                       _currentForm = await RemoveMemberApplicationForm.Create(Analytics, _fileService, _dialogs, _webService, Suburbs, CoreMethods);
 
@@ -129,8 +133,9 @@ namespace PublicHousingApp.PageModels
                   "Update your contact details",
                   new Command(async () =>
                   {
-                      if (_currentForm != null)
+                      if (_currentForm != null || _isOpeningForm)
                           return;
+                      _isOpeningForm = true;
 
                       // Unlike the other forms, this one is created without the navigation
                       // methods.
@@ -144,8 +149,9 @@ namespace PublicHousingApp.PageModels
                     "Tell us if you'll be away",
                     new Command(async () =>
                     {
-                        if (_currentForm != null)
+                        if (_currentForm != null || _isOpeningForm)
                             return;
+                        _isOpeningForm = true;
 
                         _currentForm = await NotifyAwayApplicationForm.Create(Analytics, _fileService, _dialogs, _webService, Suburbs, CoreMethods);
 
@@ -177,6 +183,7 @@ namespace PublicHousingApp.PageModels
             // Clears the form guard whenever this menu shows again, allowing another form to be
             // opened.
             _currentForm = null;
+            _isOpeningForm = false;
         }
 
         public override void ReverseInit(object returnedData)

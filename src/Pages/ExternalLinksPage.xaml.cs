@@ -4,6 +4,7 @@ using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
+using PublicHousingApp.Extensions;
 namespace PublicHousingApp.Pages;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
@@ -24,8 +25,8 @@ public partial class ExternalLinksPage
             {
                 try
                 {
-                    var task = Launcher.OpenAsync(new Uri(e.Url));
-                    task.Wait();
+                    // Not waited for: the launcher may need this UI thread to open the address.
+                    Launcher.OpenAsync(new Uri(e.Url)).RunForget();
                 }
                 catch (Exception _)
                 { 

@@ -152,7 +152,14 @@ public class FormTests
 
         // Back at the menu, which opens a form again.
         Assert.IsType<PublicHousingPage>(_phone.TopPage);
-        var again = Open<PublicHousingPageModel>("Services", "Add household member");
+        // A quick second tap while a saved form is read opens no second form.
+        await new FileService().SaveModel(new AddHouseholdMemberModel());
+        var row = _phone.ShowTab<PublicHousingPageModel>("Services").Items.Single(i => i.Text == "Add household member");
+        _phone.OnMain(() => { row.Command.Execute(null); row.Command.Execute(null); });
+        _phone.WaitFor(() => _phone.TopPage is ApplicationFormPage, "the form again");
+        Thread.Sleep(300);
+        Assert.Single(_phone.OnMain(() => _phone.Host.Window.Navigation.ModalStack));
+        var again = _phone.TopModel<ApplicationFormPageModel>();
         Assert.NotSame(form, again.Form);
         _phone.Answer("2");
         _phone.Tap(again.CloseCommand);

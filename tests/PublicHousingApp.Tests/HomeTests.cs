@@ -229,12 +229,22 @@ public class HomeTests
         AddLogin(Home());
         var contacts = Path.Combine(Phone.DataFolder, "contacts.json");
         File.Delete(contacts);
+        // A suburb file that can't be read stops none of the later steps.
+        var suburbs = Path.Combine(Phone.DataFolder, "suburbs.csv");
+        var savedSuburbs = File.ReadAllBytes(suburbs);
+        File.WriteAllText(suburbs, "Name,Postcode,Street\nBROKEN ROW\n");
+        try
+        {
+            _phone.Restart();
 
-        _phone.Restart();
-
-        var home = Home();
-        _phone.WaitFor(() => home.RentalItems.Any(i => i.RentalAgreementNumber == "100200300" && i.Balance.Rent == 185.5), "the saved login");
-        _phone.WaitFor(() => File.Exists(contacts), "the emergency contacts fetched again");
+            var home = Home();
+            _phone.WaitFor(() => home.RentalItems.Any(i => i.RentalAgreementNumber == "100200300" && i.Balance.Rent == 185.5), "the saved login");
+            _phone.WaitFor(() => File.Exists(contacts), "the emergency contacts fetched again");
+        }
+        finally
+        {
+            File.WriteAllBytes(suburbs, savedSuburbs);
+        }
     }
 
     [Fact]
