@@ -432,7 +432,7 @@ public class FormTests
     }
 
     [Fact]
-    public void EditControlsShowOnlyTheValidatableBoundNowAndADateWithoutOne()
+    public async Task EditControlsShowOnlyTheValidatableBoundNowAndADateWithoutOne()
     {
         _phone.OnMain(() =>
         {
@@ -458,6 +458,13 @@ public class FormTests
 
             var plain = new PublicHousingApp.Controls.Controls.EditControls.MaterialDatePicker { Date = new DateTime(2027, 1, 1) };
             Assert.Equal(1, plain.FindByName<DatePicker>("EntryField").Opacity);
+
+            // A suggestion with no text to show matches nothing.
+            var suggestions = new PublicHousingApp.Controls.Controls.EditControls.MaterialAutoComplete { DisplayPropertyName = nameof(PickerItem.Name) };
+            Assert.Equal(2, ((PickerItem)Assert.Single(suggestions.FilterSuggestions(new[] { new PickerItem(1, null), new PickerItem(2, "Spring Hill") }, "spring"))).Id);
         });
+
+        // A page model that no tab holds is none.
+        Assert.Null(await _phone.OnMain(() => new PublicHousingApp.Controls.Controls.FreshBottomTabbedNavigationController().SwitchSelectedRootPageModel<HomePageModel>()));
     }
 }
