@@ -56,7 +56,7 @@ public abstract class EditControlBase : ContentView
         typeof(Command), typeof(EditControlBase));
 
     protected View EditControl;
-    protected BoxView bfa;
+    protected BoxView BottomBorderControl;
     protected Label ErrorLabelControl;
     public Easing AnimationEasing = Easing.Linear;
     /// <summary>
@@ -64,14 +64,9 @@ public abstract class EditControlBase : ContentView
     /// </summary>
     public const double ScaleFactor = 0.75;
     public const uint AnimationDuration = 200;
-    protected Label bez;
+    protected Label PlaceholderLabelControl;
 
     public abstract Command SetFocusCommand { get; }
-
-    // The derived controls hand over their placeholder label and bottom border under these names.
-    protected Label PlaceholderControl { get => bez; set => bez = value; }
-    protected Label PlaceholderLabelControl { get => bez; set => bez = value; }
-    protected BoxView BottomBorderControl { get => bfa; set => bfa = value; }
 
     protected virtual void CalculateLayout()
     {
@@ -256,15 +251,15 @@ public abstract class EditControlBase : ContentView
     /// </summary>
     protected void UpdateValidation()
     {
-        if (bfa != null)
+        if (BottomBorderControl != null)
         {
             if (IsValid)
             {
-                bfa.BackgroundColor = DefaultColor;
+                BottomBorderControl.BackgroundColor = DefaultColor;
             }
             else
             {
-                bfa.BackgroundColor = InvalidColor;
+                BottomBorderControl.BackgroundColor = InvalidColor;
             }
         }
 
@@ -280,22 +275,23 @@ public abstract class EditControlBase : ContentView
     }
 
     /// <summary>
-    /// Rebuilds the label text on every call. bez must be assigned before Placeholder, IsRequired,
-    /// InvalidColor or PlaceholderColor change, because their change callbacks land here.
+    /// Rebuilds the label text on every call. PlaceholderLabelControl must be assigned before
+    /// Placeholder, IsRequired, InvalidColor or PlaceholderColor change, because their change
+    /// callbacks land here.
     /// </summary>
     protected virtual void UpdatePlaceholder()
     {
         var formattedString = new FormattedString();
-        // The span takes bez's current TextColor, so the placeholder keeps whatever color the
-        // label already has.
-        formattedString.Spans.Add(new Span { Text = Placeholder, TextColor = bez.TextColor });
+        // The span takes PlaceholderLabelControl's current TextColor, so the placeholder keeps
+        // whatever color the label already has.
+        formattedString.Spans.Add(new Span { Text = Placeholder, TextColor = PlaceholderLabelControl.TextColor });
         if (IsRequired)
         {
             // Required fields get an asterisk in InvalidColor after the placeholder text.
             formattedString.Spans.Add(new Span { Text = " *", TextColor = InvalidColor });
         }
 
-        bez.FormattedText = formattedString;
+        PlaceholderLabelControl.FormattedText = formattedString;
     }
 
     protected ScrollView ScrollView
@@ -363,18 +359,18 @@ public abstract class EditControlBase : ContentView
     }
 
     /// <summary>
-    /// Scales and translates the placeholder to newSize and fininshPoint. fininshPoint is an
+    /// Scales and translates the placeholder to newSize and finishPoint. finishPoint is an
     /// absolute translation, not an offset.
     /// </summary>
-    protected static void AnimateLabel(View placeholder, double newSize, Point fininshPoint, bool isExit)
+    protected static void AnimateLabel(View placeholder, double newSize, Point finishPoint, bool isExit)
     {
         // With animations disabled the label jumps straight to its end scale and translation.
         // Opacity is left unchanged on this path.
         if (((App)Application.Current).IsAnimationDisabled)
         {
             placeholder.Scale = newSize;
-            placeholder.TranslationX = fininshPoint.X;
-            placeholder.TranslationY = fininshPoint.Y;
+            placeholder.TranslationX = finishPoint.X;
+            placeholder.TranslationY = finishPoint.Y;
             return;
         }
 
@@ -383,9 +379,9 @@ public abstract class EditControlBase : ContentView
         // continues from where it stopped.
         var scale = new Animation(d => { placeholder.Scale = d; }, placeholder.Scale, newSize, Easing.Linear);
         var translationY = new Animation(d => { placeholder.TranslationY = d; }, placeholder.TranslationY,
-            fininshPoint.Y);
+            finishPoint.Y);
         var translateX = new Animation(d => { placeholder.TranslationX = d; }, placeholder.TranslationX,
-            fininshPoint.X, Easing.SinOut);
+            finishPoint.X, Easing.SinOut);
         // Opacity goes from 0.5 to 1 when isExit is true and from 1 to 0.5 otherwise. It always
         // runs over the full duration.
         var bgOpacity = new Animation(d => { placeholder.Opacity = d; }, isExit ? 0.5 : 1, isExit ? 1 : 0.5);

@@ -328,7 +328,7 @@ public class MaterialAutoComplete : MaterialEntry
     protected override void CalculateLayout()
     {
         // A negative X means the floating label has not been laid out yet, so sizing is skipped.
-        if(PlaceholderControl.Bounds.X < 0)
+        if(PlaceholderLabelControl.Bounds.X < 0)
             return;
         TextEntryField.BackgroundColor = Colors.Transparent;
         // The control is made taller only while typing with text present, leaving room for the

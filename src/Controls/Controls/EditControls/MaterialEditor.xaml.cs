@@ -141,7 +141,7 @@ public partial class MaterialEditor : EditControlBase
 	public MaterialEditor()
 	{
 		InitializeComponent();
-		bez = PlaceholderLabel;
+		PlaceholderLabelControl = PlaceholderLabel;
 		ErrorLabelControl = ErrorLabel;
 		GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(() => EntryField.Focus()) });
 		_labelLocation = new Point(PlaceholderLabel.X, PlaceholderLabel.Y);

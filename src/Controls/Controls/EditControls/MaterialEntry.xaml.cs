@@ -241,7 +241,7 @@ public partial class MaterialEntry : EditControlBase
     public MaterialEntry()
     {
         InitializeComponent();
-        PlaceholderControl = PlaceholderLabel;
+        PlaceholderLabelControl = PlaceholderLabel;
         BottomBorderControl = BottomBorder;
         ErrorLabelControl = ErrorLabel;
 

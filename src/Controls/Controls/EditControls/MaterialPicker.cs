@@ -37,7 +37,7 @@ public class MaterialPicker : EditControlBase
         var label = new Label { TextColor = Colors.Black, Scale = ScaleFactor, AnchorX = 0 };
         var border = new BoxView { HeightRequest = 1 };
         var errorLabel = new Label { IsVisible = false, Style = (Style)Application.Current?.Resources["ValidationErrorLabelStyle"] };
-        PlaceholderControl = label;
+        PlaceholderLabelControl = label;
         BottomBorderControl = border;
         ErrorLabelControl = errorLabel;
         Content = new VerticalStackLayout { Children = { label, _picker, border, errorLabel } };

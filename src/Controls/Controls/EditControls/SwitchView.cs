@@ -23,7 +23,7 @@ public class SwitchView : EditControlBase
     {
         var label = new Label { VerticalOptions = LayoutOptions.Center, TextColor = Colors.Black };
         var errorLabel = new Label { IsVisible = false, Style = (Style)Application.Current?.Resources["ValidationErrorLabelStyle"] };
-        PlaceholderControl = label;
+        PlaceholderLabelControl = label;
         ErrorLabelControl = errorLabel;
 
         var grid = new Grid { ColumnDefinitions = { new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto) } };
