@@ -34,14 +34,14 @@ namespace PublicHousingApp
 
 		protected override Window CreateWindow(IActivationState activationState) => new Window(_mainPage);
 
-		public static void setCurrentPage(Page page)
+		public static void SetCurrentPage(Page page)
 		{
 			Current.Windows[0].Page = page;
 		}
 
 		public static void SetMainPage()
 		{
-			setCurrentPage(_mainPage);
+			SetCurrentPage(_mainPage);
 		}
 
 		protected override void OnSleep()

@@ -65,14 +65,14 @@ namespace PublicHousingApp
           SnackbarConfig.DefaultMessageFontFamily = defaultFontFamily;
           HudDialogConfig.DefaultMessageFontFamily = defaultFontFamily;
         })
-        .ConfigureMauiHandlers(hanlers => 
+        .ConfigureMauiHandlers(handlers => 
         {
           System.Console.WriteLine("Configure Maui Handlers for android");
 #if ANDROID
-          hanlers.AddCompatibilityRenderer(typeof(BorderlessButton), typeof(BorderlessButtonRenderer));
-          hanlers.AddCompatibilityRenderer(typeof(BorderlessEntry), typeof(BorderlessEntryRenderer));
-          hanlers.AddCompatibilityRenderer(typeof(BorderlessPicker), typeof(BorderlessPickerRenderer));
-          hanlers.AddHandler(typeof(BorderlessDatePicker), typeof(BorderlessDatePickerRenderer));
+          handlers.AddCompatibilityRenderer(typeof(BorderlessButton), typeof(BorderlessButtonRenderer));
+          handlers.AddCompatibilityRenderer(typeof(BorderlessEntry), typeof(BorderlessEntryRenderer));
+          handlers.AddCompatibilityRenderer(typeof(BorderlessPicker), typeof(BorderlessPickerRenderer));
+          handlers.AddHandler(typeof(BorderlessDatePicker), typeof(BorderlessDatePickerRenderer));
 #endif
         });
       builder.UseMauiCompatibility();

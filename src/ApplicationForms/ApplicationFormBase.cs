@@ -175,11 +175,11 @@ namespace PublicHousingApp.ApplicationForms
 
             var dataArray = Array.Empty<byte>();
 
-            using (var t = await file.OpenReadAsync())
+            using (var stream = await file.OpenReadAsync())
             {
 
-                dataArray = new byte[t.Length];
-                t.ReadExactly(dataArray, 0, dataArray.Length);
+                dataArray = new byte[stream.Length];
+                stream.ReadExactly(dataArray, 0, dataArray.Length);
             }
 
             if (dataArray.Length > 10 * megaByte)

@@ -317,7 +317,7 @@ namespace PublicHousingApp.ApplicationForms
             // Each listed member cell opens the member sub-form for that member when tapped. The
             // cell's binding context has to be a ValidatableHouseholdMemberRemove, or the cast
             // throws when the cell is tapped.
-            DataTemplate ItemSourceTemplate = new DataTemplate(() =>
+            DataTemplate memberTemplate = new DataTemplate(() =>
             {
                 AddMemberCell cell = new AddMemberCell();
                 cell.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(async () =>
@@ -348,7 +348,7 @@ namespace PublicHousingApp.ApplicationForms
                         await coreMethods.PushPageModel<ApplicationFormPageModel>(RemoveMemberSubApplicationForm.Create(analytics, fileService, dialogs, webService, suburbs, coreMethods, null));
                     })},
                     new ValidationLabel{Validatable = model.AllHouseholdMembers },
-                    new ListEntry{ItemTemplate = ItemSourceTemplate, ItemsSource = model.AllHouseholdMembers.Value},
+                    new ListEntry{ItemTemplate = memberTemplate, ItemsSource = model.AllHouseholdMembers.Value},
                 }
             });
 
@@ -362,16 +362,16 @@ namespace PublicHousingApp.ApplicationForms
                     new TitleEntry { TitleType=TitleType.Note, Text="Maximum file size: 10 megabytes. Preferred file types: PDF, jpeg, GIF or TIFF."},
                     new AttachmentEntry {Attachments = model.Attachments, AddAttachmentCommand = new Command(()=>
                     {
-                        var a = new ActionSheetConfig();
+                        var actionSheetConfig = new ActionSheetConfig();
                         // The document picker is offered on every platform except iOS. Photo
                         // selection and the camera are offered everywhere.
-                        if (DeviceInfo.Current.Platform != DevicePlatform.iOS) { a.Add("Add attachment", async ()=>await ChooseDocumentCommand(model, analytics, dialogs, fileService), null); }
-                        a.Add("Choose Photo", async ()=>await ChoosePhotoCommand(model, analytics, dialogs, fileService), null);
-                        a.Add("Take photo", async ()=>await TakePhotoCommand(model, analytics, dialogs, fileService), null);
-                        a.UseBottomSheet = false;
-                        a.Destructive = new ActionSheetOption("Cancel", () => { }, null);
-                        a.Icon = "icon.png";
-                        dialogs.ActionSheet(a);
+                        if (DeviceInfo.Current.Platform != DevicePlatform.iOS) { actionSheetConfig.Add("Add attachment", async ()=>await ChooseDocumentCommand(model, analytics, dialogs, fileService), null); }
+                        actionSheetConfig.Add("Choose Photo", async ()=>await ChoosePhotoCommand(model, analytics, dialogs, fileService), null);
+                        actionSheetConfig.Add("Take photo", async ()=>await TakePhotoCommand(model, analytics, dialogs, fileService), null);
+                        actionSheetConfig.UseBottomSheet = false;
+                        actionSheetConfig.Destructive = new ActionSheetOption("Cancel", () => { }, null);
+                        actionSheetConfig.Icon = "icon.png";
+                        dialogs.ActionSheet(actionSheetConfig);
                     })},
                 }
             });

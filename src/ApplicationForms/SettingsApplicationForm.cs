@@ -116,7 +116,7 @@ public static class SettingsApplicationForm
                         // Replaces the current page with the first onboarding screen instead of
                         // pushing it onto the stack.
                         var page = new BoardingOne(analytics);
-                        App.setCurrentPage(page);
+                        App.SetCurrentPage(page);
                     }),
                 },
 

@@ -205,18 +205,18 @@ namespace PublicHousingApp.Controls
                     Children.Remove(currentIndicator);
                     if (this.ApplicationForm?.SelectedPageIndex >= 0)
                     {
-                        Border nextindicator = new Border
+                        Border nextIndicator = new Border
                         {
                             BackgroundColor = Colors.White,
                             HeightRequest = 2,
                             HorizontalOptions = LayoutOptions.Fill,
                             VerticalOptions = LayoutOptions.End
                         };
-                        Children.Add(nextindicator);
-                        Grid.SetColumn(nextindicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
-                        Grid.SetRow(nextindicator, 2);
+                        Children.Add(nextIndicator);
+                        Grid.SetColumn(nextIndicator, ((ApplicationForm.SelectedPageIndex + 1) * 2) - 2);
+                        Grid.SetRow(nextIndicator, 2);
                         // The next change removes this underline.
-                        currentIndicator = nextindicator;
+                        currentIndicator = nextIndicator;
                     }
                 }
             };

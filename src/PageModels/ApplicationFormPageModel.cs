@@ -336,15 +336,15 @@ namespace PublicHousingApp.PageModels
         /// A StartConfirm config takes precedence over StartAlert; a blank StartAlert shows
         /// nothing.
         /// </summary>
-        public static void ShowAlert(ApplicationForm form, IUserDialogs _dialogs)
+        public static void ShowAlert(ApplicationForm form, IUserDialogs dialogs)
 		{
 			if (form.StartConfirm != null)
 			{
-				_dialogs.Confirm(form.StartConfirm);
+				dialogs.Confirm(form.StartConfirm);
 			}
 			else if (!string.IsNullOrWhiteSpace(form.StartAlert))
 			{
-				_dialogs.AlertAsync(form.StartAlert);
+				dialogs.AlertAsync(form.StartAlert);
 			}
 
 		}

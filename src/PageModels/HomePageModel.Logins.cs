@@ -293,7 +293,7 @@ public partial class HomePageModel : BasePageModel
             // once per process.
             if (VersionTracking.Default.IsFirstLaunchEver)
             {
-                App.setCurrentPage(new BoardingOne(analytics));
+                App.SetCurrentPage(new BoardingOne(analytics));
             }                          
         }
     }

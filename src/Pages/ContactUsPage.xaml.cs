@@ -20,16 +20,16 @@ namespace PublicHousingApp.Pages
 			{
 				// RowDefinitions[0] must exist; the XAML declares two rows, so removing them
 				// throws here. Row 0 holds the header, so this fixes its height per platform.
-				grdContatUs.RowDefinitions[0].Height = 65;
+				grdContactUs.RowDefinitions[0].Height = 65;
 			}
 			else if (DeviceInfo.Current.Platform == DevicePlatform.iOS)
 			{
 				// iOS gets 15 more units to cover the header's iOS-only top padding of 15.
-				grdContatUs.RowDefinitions[0].Height = 80;
+				grdContactUs.RowDefinitions[0].Height = 80;
 			}
 			else if (DeviceInfo.Current.Platform == DevicePlatform.WinUI)
 			{
-				grdContatUs.RowDefinitions[0].Height = 65;
+				grdContactUs.RowDefinitions[0].Height = 65;
 			}
 		}
 

@@ -12,7 +12,7 @@ namespace PublicHousingApp.Utilities
         /// <summary>
         /// The boan loan self service API; the environment variable PUBLICHOUSING_BONDLOAN_URL points it elsewhere
         /// </summary>
-        static string BoanLoanSelfServiceApi => Environment.GetEnvironmentVariable("PUBLICHOUSING_BONDLOAN_URL") ?? "https://bondloans.housing.example/api/SelfService/";
+        static string BondLoanSelfServiceApi => Environment.GetEnvironmentVariable("PUBLICHOUSING_BONDLOAN_URL") ?? "https://bondloans.housing.example/api/SelfService/";
         /// <summary>
         /// The version string
         /// </summary>
@@ -176,8 +176,8 @@ namespace PublicHousingApp.Utilities
         /// <returns>System.String.</returns>
         public static string GetBLBSSelfServiceApi (string apiCode)
         {
-            // No separator is added, because BoanLoanSelfServiceApi already ends with "/".
-            return $"{BoanLoanSelfServiceApi}{apiCode}";
+            // No separator is added, because BondLoanSelfServiceApi already ends with "/".
+            return $"{BondLoanSelfServiceApi}{apiCode}";
         }
         /// <summary>
         /// Gets the user agent.

@@ -88,9 +88,9 @@ namespace PublicHousingApp.Utilities
                     {
                         // The new wrapper is built from the target property's type and must expose
                         // a settable "Value".
-                        var newThing = Activator.CreateInstance(property.PropertyType);
-                        newThing.GetType().GetProperty("Value").SetValue(newThing, propertyInfo.GetValue(from));
-                        property.SetValue(to, newThing);
+                        var wrapper = Activator.CreateInstance(property.PropertyType);
+                        wrapper.GetType().GetProperty("Value").SetValue(wrapper, propertyInfo.GetValue(from));
+                        property.SetValue(to, wrapper);
                     }
                     // We want to asign two of the same types.
                     else if (property.PropertyType == propertyInfo.PropertyType)

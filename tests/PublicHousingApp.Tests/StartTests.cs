@@ -76,7 +76,7 @@ public class OnboardingTests
                      (() => new BoardingFive(analytics), "btnSkip"),
                  })
         {
-            _phone.OnMain(() => App.setCurrentPage(screen()));
+            _phone.OnMain(() => App.SetCurrentPage(screen()));
             _phone.Tap(Button(button).Command);
             Assert.IsAssignableFrom<TabbedPage>(_phone.OnMain(() => _phone.Host.Window.Page));
         }

@@ -25,7 +25,7 @@ public partial class MaterialDatePicker : EditControlBase
             matEntry?.RemoveBinding(IsValidProperty);
             var val = newValue as ValidatableObject<DateTime?>;
             if (matEntry == null || val == null) return;
-            var v = val.IsValid;
+            var wasValid = val.IsValid;
             matEntry.Date = val.Value;
             matEntry.Error = val.FirstError;
             matEntry.IsValid = val.IsValid;
@@ -51,7 +51,7 @@ public partial class MaterialDatePicker : EditControlBase
             // IsValid is read before the handler is attached and written back after the Date copy,
             // which itself pushes Value back into the object, so the control and the object end on
             // the validity that was captured first.
-            val.IsValid = v;
+            val.IsValid = wasValid;
             matEntry.CalculateLayout();
         });
 

@@ -46,12 +46,12 @@ public partial class MaterialEditor : EditControlBase
 	public static BindableProperty TextProperty = BindableProperty.Create("Text", typeof(string), typeof(MaterialEditor), null, BindingMode.TwoWay,
 		propertyChanged: (bindable, value, newValue) =>
 		{
-			var addressEntryControl = (MaterialEditor)bindable;
-			if (addressEntryControl?.ValidatableObject != null)
+			var editor = (MaterialEditor)bindable;
+			if (editor?.ValidatableObject != null)
 			{
 				// Text and Value feed each other. The loop stops because setting an equal value
 				// raises no property-changed callback.
-				addressEntryControl.ValidatableObject.Value = (string)newValue;
+				editor.ValidatableObject.Value = (string)newValue;
 			}
 		});
 

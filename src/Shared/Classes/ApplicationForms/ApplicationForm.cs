@@ -170,16 +170,16 @@ namespace PublicHousingApp.Shared.Classes.ApplicationForms
 
             try
             {
-                bool isfromValid = true;
+                bool isFormValid = true;
 
                 foreach (var page in form.Pages)
                 {
                     // Validate comes first so the && does not skip later pages once one has
                     // failed.
-                    isfromValid = page.Validate() && isfromValid;
+                    isFormValid = page.Validate() && isFormValid;
                 }
 
-                if (isfromValid)
+                if (isFormValid)
                 {
                     // Only close when no validation errors.
                     await form.CoreMethods.PopPageModel(form.Model, true);

@@ -19,7 +19,7 @@ public partial class BoardingFour : ContentPage
         btnNext.Command = new Command(() =>
         {
             analytics.TrackEvent("Onboarding", "Next", "");
-            App.setCurrentPage(new BoardingFive(analytics));
+            App.SetCurrentPage(new BoardingFive(analytics));
         });
               
         // The XAML binding of Command to AppInfoCommand has no effect here because BindingContext

@@ -15,7 +15,7 @@ public partial class BoardingOne : ContentPage
         btnNext.Command = new Command(() =>
         {
             analytics.TrackEvent("Onboarding", "Next", "");
-            App.setCurrentPage(new BoardingTwo(analytics));
+            App.SetCurrentPage(new BoardingTwo(analytics));
         });
 
         // Assigning Command here replaces the XAML binding to NextCommand, so "Show me" closes

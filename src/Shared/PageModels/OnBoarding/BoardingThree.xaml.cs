@@ -20,7 +20,7 @@ public partial class BoardingThree : ContentPage
                 "Next",
                 "");
             // The same analytics instance is passed on so later screens report through it.
-            App.setCurrentPage(new BoardingFour(analytics));
+            App.SetCurrentPage(new BoardingFour(analytics));
         });
 
         this.btnSkip.Command = new Command(() =>

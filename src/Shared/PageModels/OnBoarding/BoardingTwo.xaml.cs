@@ -13,7 +13,7 @@ public partial class BoardingTwo : ContentPage
         btnNext.Command = new Command(() =>
         {
             analytics.TrackEvent("Onboarding", "Next", "");
-            App.setCurrentPage(new BoardingThree(analytics));
+            App.SetCurrentPage(new BoardingThree(analytics));
         });
 
         btnSkip.Command = new Command(() =>
