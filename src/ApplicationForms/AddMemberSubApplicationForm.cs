@@ -243,7 +243,7 @@ namespace PublicHousingApp.ApplicationForms
                     new TextEntry
                     {
                         IsVisibleDelegate = m => (
-                            (m as AddHouseholdMemberAddMemberModel).Tenant.ReceivesCentrelink
+                            model.Tenant.ReceivesCentrelink
                                 .Value?.Id == 1),
                         Indent = 1,
                         Placeholder = "Their Customer Reference Number (CRN)?",

@@ -194,7 +194,7 @@ namespace PublicHousingApp.ApplicationForms
 
             if (totalSize > 10 * megaByte)
             {
-                await dialogs.AlertAsync($"Total size of all attachments must be less than 10 MB\nThis file is {(dataArray.Length / (float)megaByte):F1}MB and the total (including this file) is {(totalSize / (float)1048576):F1}MB.");
+                await dialogs.AlertAsync($"Total size of all attachments must be less than 10 MB\nThis file is {(dataArray.Length / (float)megaByte):F1}MB and the total (including this file) is {(totalSize / (float)megaByte):F1}MB.");
                 analytics.TrackEvent("ChooseDocument", "Document(s)TooBig");
                 return;
             }

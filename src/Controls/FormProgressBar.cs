@@ -143,7 +143,7 @@ namespace PublicHousingApp.Controls
                     TextColor = Colors.White,
                     BindingContext = page,
                     InputTransparent = true,
-                    IsVisible = page.IsComplete ? true : false
+                    IsVisible = page.IsComplete
                 };
                 Children.Add(tick);
                 Grid.SetColumn(tick, i);
@@ -160,7 +160,7 @@ namespace PublicHousingApp.Controls
                     TextColor = Colors.White,
                     BindingContext = page,
                     InputTransparent = true,
-                    IsVisible = page.HasError && ApplicationForm.HasBeenSubmitted ? true : false
+                    IsVisible = page.HasError && ApplicationForm.HasBeenSubmitted
                 };
                 Children.Add(cross);
                 Grid.SetColumn(cross, i);
@@ -236,8 +236,8 @@ namespace PublicHousingApp.Controls
             else
                 color = (Color)Microsoft.Maui.Controls.Application.Current.Resources["PrimaryColor"];
             label.IsVisible = !p.IsComplete && (!p.HasError || !ApplicationForm.HasBeenSubmitted);
-            tick.IsVisible = p.IsComplete ? true : false;
-            cross.IsVisible = p.HasError && ApplicationForm.HasBeenSubmitted ? true : false;
+            tick.IsVisible = p.IsComplete;
+            cross.IsVisible = p.HasError && ApplicationForm.HasBeenSubmitted;
 
             background.BackgroundColor = color;
             label.IsVisible = !p.IsComplete && (!p.HasError || !ApplicationForm.HasBeenSubmitted);

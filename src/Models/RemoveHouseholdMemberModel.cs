@@ -46,10 +46,9 @@ namespace PublicHousingApp.Models
 								RaisePropertyChanged(nameof(AllHouseholdMembers));
 								if (b.NewItems != null)
 								{
-									foreach (var item in b.NewItems)
+									foreach (ValidatableHouseholdMemberRemove member in b.NewItems)
 									{
-										var member = (ValidatableHouseholdMemberRemove)item;
-										// The cast expects every added item to be a
+										// The loop casts every added item to
 										// ValidatableHouseholdMemberRemove; any other type throws
 										// here.
 										member.DeleteCommand = new Command(async obj => await DeleteMember(member));
@@ -59,9 +58,8 @@ namespace PublicHousingApp.Models
 							};
 							// Gives delete commands to members that were already in the list
 							// before the handler was subscribed.
-							foreach (var item in AllHouseholdMembers.Value)
+							foreach (var member in AllHouseholdMembers.Value)
 							{
-								var member = item;
 								member.DeleteCommand = new Command(async obj => await DeleteMember(member));
 							}
 						}

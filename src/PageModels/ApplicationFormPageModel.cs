@@ -1,5 +1,4 @@
 using FreshMvvm.Maui;
-using Newtonsoft.Json;
 using PublicHousingApp.Messages;
 using PublicHousingApp.Models;
 using PublicHousingApp.Services;
@@ -170,8 +169,6 @@ namespace PublicHousingApp.PageModels
 
                 try
                 {
-                    var x = JsonConvert.SerializeObject(Form.Model);
-
                     // Either choice leaves the page: "Save for later" persists the model, "Don't
                     // save" deletes any stored copy.
                     if (await _dialogs.ConfirmAsync("Do you want to save this form so you can try again later?",
@@ -323,9 +320,8 @@ namespace PublicHousingApp.PageModels
                 {
                     // Only boxed int parameters are acted on; anything else, such as a string from
                     // XAML, is ignored.
-                    if (obj is int)
+                    if (obj is int target)
                     {
-                        var target = (int)obj;
                         SelectedPageIndex = target - 1;
                     }
                 });

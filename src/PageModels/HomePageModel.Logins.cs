@@ -365,9 +365,8 @@ public partial class HomePageModel : BasePageModel
 
             // Balances are refreshed one at a time. If one request throws, the loop stops, earlier
             // items keep their new balances, and nothing is saved.
-            foreach (var rentalItem in this.RentalItems)
+            foreach (var item in this.RentalItems)
             {
-                var item = rentalItem;
                 var value = await _webService.RentalBalance(item.RentalAgreementNumber, item.DateOfBirth);
                 item.Balance = value;
                 item.LastRefreshed = DateTime.Now;

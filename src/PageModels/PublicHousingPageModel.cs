@@ -112,7 +112,7 @@ namespace PublicHousingApp.PageModels
 
                       await CoreMethods.PushPageModelWithNewNavigation<ApplicationFormPageModel>(_currentForm);
                       // Called after the push so the alert shows above the new form page.
-                      PublicHousingApp.PageModels.ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
+                      ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
                   })),
                 new MenuListItem(
                     "\uF056",
@@ -126,7 +126,7 @@ namespace PublicHousingApp.PageModels
                       _currentForm = await RemoveMemberApplicationForm.Create(Analytics, _fileService, _dialogs, _webService, Suburbs, CoreMethods);
 
                       await CoreMethods.PushPageModelWithNewNavigation<ApplicationFormPageModel>(_currentForm);
-                      PublicHousingApp.PageModels.ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
+                      ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
                   })),
                 new MenuListItem(
                     "\uf044",
@@ -142,7 +142,7 @@ namespace PublicHousingApp.PageModels
                       _currentForm = await UpdateDetailsApplicationForm.Create(Analytics, _fileService, _dialogs, _webService, Suburbs);
 
                       await CoreMethods.PushPageModelWithNewNavigation<ApplicationFormPageModel>(_currentForm);
-                      PublicHousingApp.PageModels.ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
+                      ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
                   })),
                 new MenuListItem(
                     "\uf0f2",
@@ -156,7 +156,7 @@ namespace PublicHousingApp.PageModels
                         _currentForm = await NotifyAwayApplicationForm.Create(Analytics, _fileService, _dialogs, _webService, Suburbs, CoreMethods);
 
                         await CoreMethods.PushPageModelWithNewNavigation<ApplicationFormPageModel>(_currentForm);
-                        PublicHousingApp.PageModels.ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
+                        ApplicationFormPageModel.ShowAlert(_currentForm, _dialogs);
                     })),
                  new MenuListItem(
                     "\uf0ad",

@@ -21,8 +21,7 @@ namespace PublicHousingApp.Validation.Rules
 			// of day included.
 			if (value != null)
 			{
-				DateTime? date = value;
-				return date >= MinimumDate;
+				return value >= MinimumDate;
 			}
 
 			return true;

@@ -16,13 +16,12 @@ namespace PublicHousingApp.Validation.Rules
 
 		public bool Check(DateTime? value)
 		{
-			DateTime? date = value;
 			DateTime? min = MinimumDate.Value;
 			// Fails when either date is missing or value is earlier; the minimum is read from the
 			// other field at check time.
-			if (date < min || min == null || date == null)
+			if (value < min || min == null || value == null)
 				return false;
-			return date >= min;
+			return value >= min;
 		}
 
 		public bool IsCheckingForRequired { get; }

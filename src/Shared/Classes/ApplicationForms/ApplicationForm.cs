@@ -254,9 +254,8 @@ namespace PublicHousingApp.Shared.Classes.ApplicationForms
                         // PageNumber is 1-based, so page 3 selects index 2.
                         SelectedPageIndex = page.PageNumber - 1;
                     }
-                    catch( Exception ex )
+                    catch( Exception )
                     {
-                        var e = ex.Message;
                     }
 
                     return false;
