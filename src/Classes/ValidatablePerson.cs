@@ -66,8 +66,8 @@ namespace PublicHousingApp.Classes
 
 						// Recomputed from today's date each time DOB is assigned, so the lower
 						// limit is fixed at assignment, e.g. today 2024-06-01 gives 1906-06-01.
-						var MinAge = DateTime.Today.AddYears(-118);
-						DOB.Validations.Add(new MinimumDateRule(MinAge) { ValidationMessage = $"Date of Birth must be at least {MinAge:d}."});
+						var earliestDate = DateTime.Today.AddYears(-118);
+						DOB.Validations.Add(new MinimumDateRule(earliestDate) { ValidationMessage = $"Date of Birth must be at least {earliestDate:d}."});
 						DOB.Validations.Add(new MaximumDateRule(DateTime.Today) { ValidationMessage = "Date of Birth must not be in the future." });
 						break;
 

@@ -37,9 +37,8 @@ namespace PublicHousingApp.Controls
                     {
                         self.Rebuild();
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        ex.ToString();
                     }
 
 					if (self.ApplicationForm != null) self.ApplicationForm.Pages.CollectionChanged += self.PagesChanged;

@@ -378,11 +378,11 @@ namespace PublicHousingApp.Models
         {
             Errors.Clear();
 
-            foreach (var v in Validations.Where(v => !v.Check(this)))
+            foreach (var rule in Validations.Where(v => !v.Check(this)))
             {
                 // The message is used as a format string with the model as argument {0} and {1}. A
                 // message with stray braces throws FormatException.
-                Errors.Add(string.Format(v.ValidationMessage, this, this));
+                Errors.Add(string.Format(rule.ValidationMessage, this, this));
             }
 
             IsValid = !Errors.Any();

@@ -28,7 +28,7 @@ public partial class ExternalLinksPage
                     // Not waited for: the launcher may need this UI thread to open the address.
                     Launcher.OpenAsync(new Uri(e.Url)).RunForget();
                 }
-                catch (Exception _)
+                catch (Exception)
                 { 
                     // Do Nothing
                 }

@@ -228,33 +228,33 @@ public class MaterialAutoComplete : MaterialEntry
 
     private static void OnSuggestionsChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var obj = bindable as MaterialAutoComplete;
+        var autoComplete = bindable as MaterialAutoComplete;
         var suggestions = (IEnumerable)newValue;
         // OriginSuggestions keeps the full list that every search filters, while the list view
         // shows only the filtered subset.
-        obj.OriginSuggestions = suggestions;
+        autoComplete.OriginSuggestions = suggestions;
     }
 
     private static void OnSearchTextChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var obj = bindable as MaterialAutoComplete;
-        if (obj == null) return;
+        var autoComplete = bindable as MaterialAutoComplete;
+        if (autoComplete == null) return;
         // If the IsSelected property is true, it means the user has chosen the value from dropdown. So we do not need to refresh the dropdown.
-        if (obj?.IsSelected ?? true) return;
+        if (autoComplete?.IsSelected ?? true) return;
         // An empty search leaves the current suggestions as they are instead of replacing them.
-        if (obj.SearchText == "") return;
+        if (autoComplete.SearchText == "") return;
 
         IList results = null;
         // A null search text clears the suggestions.
         if (newValue != null)
         {
-            results = obj.FilterSuggestions(obj.OriginSuggestions, obj.SearchText);
+            results = autoComplete.FilterSuggestions(autoComplete.OriginSuggestions, autoComplete.SearchText);
             // Update the input text.
-            if (obj.TextEntryField.Text != obj.SearchText)
-                obj.TextEntryField.Text = obj.SearchText;
+            if (autoComplete.TextEntryField.Text != autoComplete.SearchText)
+                autoComplete.TextEntryField.Text = autoComplete.SearchText;
         }
 
-        obj.SuggestionsListView.ItemsSource = results;
+        autoComplete.SuggestionsListView.ItemsSource = results;
     }
     private ScrollView GetScrollView()
     {
@@ -270,10 +270,10 @@ public class MaterialAutoComplete : MaterialEntry
 
     private static void OnSuggestionItemTemplateChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        var obj = bindable as MaterialAutoComplete;
-        if (obj != null && obj.SuggestionsListView != null)
+        var autoComplete = bindable as MaterialAutoComplete;
+        if (autoComplete != null && autoComplete.SuggestionsListView != null)
         {
-            obj.SuggestionsListView.ItemTemplate = obj.SuggestionItemTemplate;
+            autoComplete.SuggestionsListView.ItemTemplate = autoComplete.SuggestionItemTemplate;
         }
     }
 

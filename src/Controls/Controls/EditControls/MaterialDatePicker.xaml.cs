@@ -19,40 +19,40 @@ public partial class MaterialDatePicker : EditControlBase
         BindableProperty.Create(nameof(ValidatableObject), typeof(ValidatableObject<DateTime?>), typeof(MaterialDatePicker), default(ValidatableObject<DateTime?>), BindingMode.OneWay, null,
         (bindable, value, newValue) =>
         {
-            var matEntry = bindable as MaterialDatePicker;
-            matEntry?.StopFollowing(value);
-            matEntry?.RemoveBinding(ErrorProperty);
-            matEntry?.RemoveBinding(IsValidProperty);
-            var val = newValue as ValidatableObject<DateTime?>;
-            if (matEntry == null || val == null) return;
-            var wasValid = val.IsValid;
-            matEntry.Date = val.Value;
-            matEntry.Error = val.FirstError;
-            matEntry.IsValid = val.IsValid;
+            var picker = bindable as MaterialDatePicker;
+            picker?.StopFollowing(value);
+            picker?.RemoveBinding(ErrorProperty);
+            picker?.RemoveBinding(IsValidProperty);
+            var validatable = newValue as ValidatableObject<DateTime?>;
+            if (picker == null || validatable == null) return;
+            var wasValid = validatable.IsValid;
+            picker.Date = validatable.Value;
+            picker.Error = validatable.FirstError;
+            picker.IsValid = validatable.IsValid;
             // Only these three property names are forwarded; other change notifications from the
             // object are ignored.
-            val.PropertyChanged += matEntry.ValidatableChanged = (sender, args) =>
+            validatable.PropertyChanged += picker.ValidatableChanged = (sender, args) =>
             {
-                if (args.PropertyName == nameof(val.Value))
+                if (args.PropertyName == nameof(validatable.Value))
                 {
-                    matEntry.Date = val.Value;
+                    picker.Date = validatable.Value;
                 }
 
-                if (args.PropertyName == nameof(val.FirstError))
+                if (args.PropertyName == nameof(validatable.FirstError))
                 {
-                    matEntry.Error = val.FirstError;
+                    picker.Error = validatable.FirstError;
                 }
 
-                if (args.PropertyName == nameof(val.IsValid))
+                if (args.PropertyName == nameof(validatable.IsValid))
                 {
-                    matEntry.IsValid = val.IsValid;
+                    picker.IsValid = validatable.IsValid;
                 }
             };
             // IsValid is read before the handler is attached and written back after the Date copy,
             // which itself pushes Value back into the object, so the control and the object end on
             // the validity that was captured first.
-            val.IsValid = wasValid;
-            matEntry.CalculateLayout();
+            validatable.IsValid = wasValid;
+            picker.CalculateLayout();
         });
 
     /// <summary>

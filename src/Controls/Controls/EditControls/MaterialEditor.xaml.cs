@@ -11,33 +11,33 @@ public partial class MaterialEditor : EditControlBase
 							 "ValidatableObject", typeof(ValidatableObject<string>), typeof(MaterialEditor), null, BindingMode.TwoWay,
 							 propertyChanged: (bindable, value, newValue) =>
 							 {
-								 var matEntry = (MaterialEditor)bindable;
+								 var editor = (MaterialEditor)bindable;
 								 var validatableObject = (ValidatableObject<string>)newValue;
-								 matEntry?.StopFollowing(value);
-								 if (matEntry != null && validatableObject != null)
+								 editor?.StopFollowing(value);
+								 if (editor != null && validatableObject != null)
 								 {
 									 // Copy the current state first, because the handler below
 									 // only reacts to later changes.
-									 matEntry.Text = validatableObject.Value;
-									 matEntry.Error = validatableObject.FirstError;
-									 matEntry.IsValid = validatableObject.IsValid;
+									 editor.Text = validatableObject.Value;
+									 editor.Error = validatableObject.FirstError;
+									 editor.IsValid = validatableObject.IsValid;
 
 									 // The bound object's handler pushes its Value, FirstError
 									 // and IsValid into this control until the object is
 									 // replaced.
-									 validatableObject.PropertyChanged += matEntry.ValidatableChanged = (sender, args) =>
+									 validatableObject.PropertyChanged += editor.ValidatableChanged = (sender, args) =>
 									 {
 										 if (args.PropertyName == nameof(validatableObject.Value))
 										 {
-											 matEntry.Text = validatableObject.Value;
+											 editor.Text = validatableObject.Value;
 										 }
 										 else if (args.PropertyName == nameof(validatableObject.FirstError))
 										 {
-											 matEntry.Error = validatableObject.FirstError;
+											 editor.Error = validatableObject.FirstError;
 										 }
 										 else if (args.PropertyName == nameof(validatableObject.IsValid))
 										 {
-											 matEntry.IsValid = validatableObject.IsValid;
+											 editor.IsValid = validatableObject.IsValid;
 										 }
 									 };
                             }
