@@ -6,7 +6,7 @@ namespace PublicHousingApp.Controls.Controls.EditControls;
 
 public abstract class EditControlBase : ContentView
 {
-    public new static BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
+    public static BindableProperty PlaceholderProperty = BindableProperty.Create(nameof(Placeholder), typeof(string),
         typeof(EditControlBase), null, BindingMode.TwoWay, null,
         (bindable, oldVal, newval) => { ((EditControlBase)bindable).UpdatePlaceholder(); }, null, null);
 
